@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DontDestroy : MonoBehaviour {
+	
+	
+	void Awake () {
+		// Passing the component still keeps its whole GameObject across scene loads.
+		DontDestroyOnLoad (this);
+	}
+}
