@@ -1,0 +1,12 @@
+// Stand-in for Unity's Color: RGBA with public float fields, 0..1.
+namespace UnityEngine {
+	public struct Color {
+		public float r, g, b, a;
+
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+		public static Color white { get { return new Color(1, 1, 1, 1); } }
+		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
+		public static Color clear { get { return new Color(0, 0, 0, 0); } }
+	}
+}
