@@ -12,7 +12,7 @@ public class endGame : MonoBehaviour {
 
 	public	AudioSource	endGameMusic;
 	public	AudioSource	creditsMusic;
-	public	MusicManager	musicManagerScr;
+	public	MusicController	musicManagerScr;
 
 	public	AudioClip[]	SFXClip;
 
