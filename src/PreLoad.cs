@@ -302,6 +302,7 @@ public class PreLoad : MonoBehaviour {
 					}else{
 						
 						if(firstToUpdate==-1)firstToUpdate = i;
+						totalSize += _fileSize;
 					}
 				}else{
 					totalSize += _fileSize;
@@ -779,14 +780,15 @@ public class PreLoad : MonoBehaviour {
 			
 			if(File.Exists(path)){
 				
-				if(PlayerPrefs.HasKey(path)){
+				if(PlayerPrefs.HasKey(updateAssetName[i])){
 					
-					if(PlayerPrefs.GetInt(path)<updateAssetVersion[i]){
+					if(PlayerPrefs.GetInt(updateAssetName[i])<updateAssetVersion[i]){
 						if(isInsideLocalPath(path)){
 							File.Delete(path);
 						}
 						
 						toDownload = true;
+						currentDownload = i;
 						uri = assetToDownload[currentDownload];
 						
 						//Disable update script
@@ -800,6 +802,7 @@ public class PreLoad : MonoBehaviour {
 			}else{
 				
 				toDownload = true;
+				currentDownload = i;
 				uri = assetToDownload[currentDownload];
 
 				//Disable update script

@@ -7,7 +7,7 @@ public abstract class HostTest : IDisposable
 {
 	protected readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
-	protected HostTest() { Host.Reset(dataPath); }
+	protected HostTest() { Host.Reset(dataPath); World.ResetStatics(); }
 
 	public void Dispose()
 	{
