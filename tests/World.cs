@@ -42,6 +42,12 @@ public static class World
 	}
 	public static T Prefab<T>(string name) where T : Component => Prefab(name, typeof(T)).GetComponent<T>();
 	public static AudioClip Clip() => new AudioClip();
+	// An inspector field the scene sets, private ([SerializeField]) ones too; returns o.
+	public static T Set<T>(T o, string field, object value)
+	{
+		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
+		return o;
+	}
 	public static T[] Many<T>(int n, Func<int, T> make) => Enumerable.Range(0, n).Select(make).ToArray();
 	// A UIPanelManager with its named panels (children, dismissed).
 	public static UIPanelManager Panels(Transform parent, string name, params string[] panels)
@@ -100,7 +106,7 @@ public static class World
 	// (off), "new Minimap Camera", "Player icon".
 	public static GameObject Camera(bool activate = true)
 	{
-		var root = Root("Camera");
+		var root = Root("Camera", typeof(DontDestroy));
 		var t = root.transform;
 		var main = Tag(Child(t, "Main Camera", typeof(Cam), typeof(CameraCollisions), typeof(CameraDeath), typeof(AudioListener)), "MainCamera");
 		main.GetComponent<CameraDeath>().enabled = false;
@@ -114,7 +120,7 @@ public static class World
 	// The GUI prefab: joysticks, HUD buttons and bars, panel managers, spell slots, pause menu, fade/death panels.
 	public static GameObject Gui(bool activate = true)
 	{
-		var root = Root("GUI");
+		var root = Root("GUI", typeof(DontDestroy));
 		var g = root.transform;
 		foreach (var side in new[] { "Left", "Right" }) Child(Child(g, side + " Joystick").transform, side + "TouchPad", typeof(Joystick));
 		Child(g.FindChild("Left Joystick"), "Left Background Joystick", typeof(EZScreenPlacement), typeof(MeshRenderer));
@@ -127,13 +133,14 @@ public static class World
 		foreach (var n in new[] { "Player Level HUD", "Level Number", "Hit text", "Title Modal", "Description Modal", "New Spell Text" }) Child<SpriteText>(g, n);
 		foreach (var n in new[] { "New Spell Icon", "Arrow Icon" }) Child<UIButton>(g, n);
 		for (int i = 1; i <= 5; i++) Child(g, "Slot " + i, typeof(UIButton), typeof(MeshRenderer));
-		for (int i = 1; i <= 16; i++) Child(g, "Spell slot " + i, typeof(UIButton), typeof(MeshRenderer));
+		var icons = Child(g, "Spell Icons").transform;
+		for (int i = 1; i <= 16; i++) Child(icons, "Spell slot " + i, typeof(UIButton), typeof(MeshRenderer));
 		foreach (var n in new[] { "Ancient Power", "Divine Strength", "True Vision" }) Panels(g, n + " Manager", n);
 		Panels(g, "PText", "Text Panel");
 		Panels(g, "Level Up Text", "Level Up Panel");
 		Panels(g, "Hit points", "Panel Hit Points");
 		Panels(g, "Panel Background", "Black background");
-		Panels(g, "Help Panel Manager", "Help Panel");
+		Panels(g, "Help Panel Manager", "Help Panel", "Magic Legend");
 		Panels(g, "Dialog Manager", "Panel Talking");
 		Panels(g, "Use button Panel Manager", "Use button Panel");
 		Panels(g, "Help Panel Keys Manager", "Help Panel Keys");
@@ -154,20 +161,83 @@ public static class World
 		fade.continueButton.methodToInvoke = "resetLevel";
 		fade.exitButton = Child<UIButton>(death, "Exit button");
 		fade.exitButton.methodToInvoke = "quitMainMenu";
-		// Off: its Start would run the intro (it needs "Talking Script" and "Level Name Text"); enable it to test that.
+		// Off: its Start would run the intro (it needs the level's "Level Name Text"); enable it to test that.
 		var intro = Child<IntroScript>(g, "Intro Script");
 		intro.enabled = false;
 		intro.panelManager = Panels(g, "Intro Panel Manager", "Panel Intro");
 		intro.spriteText = Child<SpriteText>(g, "Intro Text");
 		intro.background = Child<UIButton>(g, "Intro Background");
+		intro.objectIntro = intro.panelManager.gameObject;
+		Button(g.FindChild("Help Panel Keys Manager").FindChild("Help Panel Keys"), "helpKeyTouch", pause);
+		// "Talking Script": its panel "Panel Talking" of "Dialog Manager" (closed by a button there) and the joysticks it hides.
+		var talk = Child<TalkingScript>(g, "Talking Script");
+		talk.panelManager = g.FindChild("Dialog Manager").GetComponent<UIPanelManager>();
+		var talking = talk.panelManager.transform.FindChild("Panel Talking");
+		talk.text = Child<SpriteText>(talking, "Talking Text");
+		Button(talking, "closePanel", talk);
+		talk.leftJoystick = g.FindChild("Left Joystick").FindChild("LeftTouchPad").guiTexture;
+		talk.rightJoystick = g.FindChild("Right Joystick").FindChild("RightTouchPad").guiTexture;
+		talk.conversationEng = new[] { "Find a way out of the tower" };
+		talk.conversationSpa = new[] { "Encuentra la salida de la torre" };
+		talk.conversationGer = new[] { "Finde einen Weg aus dem Turm" };
+		Screens(g);
 		return Done(root, activate);
+	}
+
+	// The spell book ("showBook" over "Spell Icons") and the stats screen ("Stats Script"), worked by buttons named after
+	// the method they call; their texts are "<what> <index>" in English, Spanish and German.
+	static void Screens(Transform g)
+	{
+		var book = Child<showBook>(g, "showBook");
+		book.spellIcons = g.FindChild("Spell Icons");
+		book.mPanel = Panels(g, "Book Manager", "Book");
+		book.spellDescriptionPanel = Panels(g, "Spell Description Manager", "Dialog description");
+		book.spellDescriptionTitle = Child(g, "Spell Title", typeof(SpriteText), typeof(MeshRenderer)).GetComponent<SpriteText>();
+		book.spellDescriptionBody = Child(g, "Spell Description", typeof(SpriteText), typeof(MeshRenderer)).GetComponent<SpriteText>();
+		book.spellTitleEng = Texts("Title", 17); book.spellTitleSpa = Texts("Título", 17); book.spellTitleGer = Texts("Titel", 17);
+		book.spellDescEng = Texts("About", 17); book.spellDescSpa = Texts("Sobre", 17); book.spellDescGer = Texts("Über", 17);
+		book.SFXClick = book.SFXSelect = Clip();
+		var stats = Child<showStats>(g, "Stats Script");
+		stats.mPanel = Panels(g, "Stats Manager", "Stats");
+		stats.blackBackgroundPanel = g.FindChild("Panel Background").GetComponent<UIPanelManager>();
+		stats.helpPanel = g.FindChild("Help Panel Manager").GetComponent<UIPanelManager>();
+		stats.helpTitle = g.FindChild("Title Modal").GetComponent<SpriteText>();
+		stats.helpDescription = g.FindChild("Description Modal").GetComponent<SpriteText>();
+		stats.helpIcon = g.FindChild("New Spell Icon").GetComponent<UIButton>();
+		stats.helpIconText = g.FindChild("New Spell Text").GetComponent<SpriteText>();
+		stats.arrowIcon = g.FindChild("Arrow Icon").GetComponent<UIButton>();
+		stats.experienceProgressbar = Child<UIProgressBar>(g, "Experience Bar");
+		stats.statButton = Many(8, i => Child<UIButton>(g, "Stat help " + i));
+		stats.physicPointsButtons = Many(4, i => Child<UIButton>(g, "Physic up " + i));
+		stats.magicPointsButtons = Many(4, i => Child<UIButton>(g, "Magic up " + i));
+		stats.physicPointsValue = Many(4, i => Child<SpriteText>(g, "Physic value " + i));
+		stats.magicPointsValue = Many(4, i => Child<SpriteText>(g, "Magic value " + i));
+		stats.physicPoints = Child<SpriteText>(g, "Physic points");
+		stats.magicPoints = Child<SpriteText>(g, "Magic points");
+		stats.helpTitleEng = Texts("Help", 8); stats.helpTitleSpa = Texts("Ayuda", 8); stats.helpTitleGer = Texts("Hilfe", 8);
+		stats.helpDescriptionEng = Texts("Explained", 8); stats.helpDescriptionSpa = Texts("Explicado", 8); stats.helpDescriptionGer = Texts("Erklärt", 8);
+		stats.textEng = Texts("Upgrade", 5); stats.textSpa = Texts("Mejora", 5); stats.textGer = Texts("Verbesserung", 5);
+		stats.legendTexture = Many(12, i => new Texture2D { name = "Legend " + i });
+		stats.legendMaterial = new Material();
+		stats.normalButton = new Material();
+		stats.normalButtonPressed = new Material();
+		stats.SFXClick = stats.SFXAttributeUp = Clip();
+		foreach (var m in new[] { "bringBook", "closeBook" }) Button(g, m, book);
+		foreach (var m in new[] { "showPanel", "hidePanel", "closeHelpPanel", "touchUseButton" }) Button(g, m, stats);
+	}
+	static string[] Texts(string what, int n) => Many(n, i => what + " " + i);
+	static void Button(Transform parent, string method, MonoBehaviour target)
+	{
+		var b = Child<UIButton>(parent, method);
+		b.scriptWithMethodToInvoke = target;
+		b.methodToInvoke = method;
 	}
 
 	// The Managers prefab: "Game Manager" (GameManager with small prefabs), "Spell Manager" (tag SpellManager),
 	// "Music Manager" (MusicController, tracks 0-10).
 	public static GameObject Managers(bool activate = true)
 	{
-		var root = Root("Managers");
+		var root = Root("Managers", typeof(DontDestroy));
 		var t = root.transform;
 		var gm = Child<GameManager>(t, "Game Manager");
 		foreach (var f in typeof(GameManager).GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -183,7 +253,11 @@ public static class World
 		mana.SFXPickUp = Clip();
 		var spells = Tag(Child(t, "Spell Manager", typeof(SpellManager)), "SpellManager").GetComponent<SpellManager>();
 		spells.slot = new UIButton[5];
-		spells.spellIcon = Many(16, i => new Material());
+		// Named as the book's texture names, in the order SpellManager.Start gives spellIcon.
+		string[] icons = { "arcanemissile", "fireball deselected", "heal deselected", "healhigh", "holystrike deselected", "icestorm",
+			"lightning deselected", "lightningball", "magma", "rotatingaxes", "shield deselected", "shield2", "teleport", "tornado", "zombiearms", "storm" };
+		spells.spellIcon = Many(16, i => new Material { name = icons[i], mainTexture = new Texture2D { name = icons[i] } });
+		spells.spellNameEng = icons;
 		spells.SFXClick = spells.SFXDroppedSpell = spells.SFXCannotDropSpell = Clip();
 		Child<MusicController>(t, "Music Manager").tracks = Many(11, i => Clip());
 		return Done(root, activate);
