@@ -35,13 +35,14 @@ public class FieldForce : MonoBehaviour {
 		// GetComponentsInChildren includes spawnPointsParent itself, so its own position is also a
 		// spawn point.
 		spawnPoint = spawnPointsParent.GetComponentsInChildren<Transform>();
-		playerScript = GameManager.playerTransform.GetComponent<PlayerMain>();
-		spellManager = GameManager.spellManagerTransform.GetComponent<SpellManager>();
 		totalSpawnPoints = spawnPoint.Length;
 		totalToDisable = disableGameObjects.Length;
 	}
 
+	// In Start: the player and spell manager come with the level's prefabs, after the level's objects wake.
 	void Start () {
+		playerScript = GameManager.playerTransform.GetComponent<PlayerMain>();
+		spellManager = GameManager.spellManagerTransform.GetComponent<SpellManager>();
 		// Overrides the inspector values. A difficulty not listed here keeps them.
 		switch (GameManager.difficulty) {
 		case GameManager.gameDifficulty.normal:
@@ -83,6 +84,8 @@ public class FieldForce : MonoBehaviour {
 		Transform newPosition = spawnPoint[Random.Range(0, totalSpawnPoints)];
 		// New enemies face the same way as the player.
 		Transform newEnemy = PoolManager.Pools["Enemies"].Spawn (enemyPrefab, newPosition.position, GameManager.playerTransform.rotation);
+		// The battle starts after the new enemy's Start, which sets it up and disables it.
+		yield return null;
 		EnemyAI newEnemyScript = newEnemy.GetComponent<EnemyAI>();
 		newEnemyScript.startBattle ();
 	}

@@ -25,17 +25,15 @@ public class MagmaSplash : MonoBehaviour {
 		// Load the spawn points
 		points = thisTransform.GetComponentsInChildren<Transform>();
 		
-		// GetComponentsInChildren includes this transform. Random.Range(int,int) excludes its
-		// maximum. For example, this transform plus 4 children gives Length 5, and indices 0..3
-		// can be picked.
-		totalPoints = points.Length-1;
+		// GetComponentsInChildren includes this transform at index 0; the children are 1..Length-1.
+		totalPoints = points.Length;
 	}	
 
 	// Coroutines
 	IEnumerator startSplash(){
 		while (true) {
 			yield return new WaitForSeconds(interval);
-			int rndPos = Random.Range(0,totalPoints);
+			int rndPos = Random.Range(1,totalPoints);
 			Vector3 newPos = points[rndPos].position;
 			
 			if (newPos != thisTransform.position) { // To avoid spawning in the magma's exact position

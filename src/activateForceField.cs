@@ -23,6 +23,7 @@ public class activateForceField : MonoBehaviour
 		{
 			if( !activated )
 			{
+				activated = true;
 				moveTexturesScript.enabled = true;
 				fieldForceScript.startSpawning();
 			}

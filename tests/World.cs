@@ -90,7 +90,10 @@ public static class World
 		pm.SFXAttackVoice = Many(10, i => Clip());
 		pm.SFXMagicSpell = Many(14, i => Clip());
 		pm.SFXAttackSwing = pm.SFXAttackBlock = pm.SFXDie = pm.SFXGameOver = pm.levelUpSFX = Clip();
-		pm.prefabSpell = Many(7, i => Prefab("Spell " + i, typeof(Rigidbody)));
+		// Spells hit on layer 13 under the tag SpellManager keys their damage by (the last one is true vision).
+		string[] spellKeys = { "Fireball", "Holystrike", "Lightning", "Shield", "Tornado", "Magma", "Untagged" };
+		pm.prefabSpell = Many(7, i => Tag(Prefab("Spell " + i, typeof(Rigidbody)).gameObject, spellKeys[i]).transform);
+		foreach (var spell in pm.prefabSpell.Take(6)) spell.gameObject.layer = 13;
 		pm.prefabHeal = Many(5, i => Prefab<ParticleEmitter>("Heal " + i));
 		pm.prefabAncientPower = Many(7, i => Prefab<ParticleEmitter>("Ancient Power " + i));
 		pm.prefabBlessedGlyph = Many(6, i => Prefab<ParticleEmitter>("Blessed Glyph " + i));
@@ -154,6 +157,12 @@ public static class World
 		pause.checkTexture = new Texture2D();
 		pause.uncheckTexture = new Texture2D();
 		pause.SFXClick = pause.SFXSelect = Clip();
+		// The pause and options panels' buttons and the options' switches, bound by name.
+		foreach (var m in new[] { "showOptions", "openHelpTouch", "quitMainMenu", "back" }) Button(pause.myPanel.transform.FindChild("PauseInGame"), m, pause);
+		Button(pause.myPanel.transform.FindChild("OptionsPanel"), "back", pause);
+		pause.checkBloodButton.scriptWithMethodToInvoke = pause.checkControls.scriptWithMethodToInvoke = pause;
+		pause.checkBloodButton.methodToInvoke = "switchBlood";
+		pause.checkControls.methodToInvoke = "switchControls";
 		var fade = Child<FadeScript>(g, "Fade Script");
 		fade.panelManager = Panels(g, "Fade Camera Panel Manager", "Panel Fade", "Panel Death");
 		var death = fade.panelManager.transform.FindChild("Panel Death");
@@ -168,6 +177,7 @@ public static class World
 		intro.spriteText = Child<SpriteText>(g, "Intro Text");
 		intro.background = Child<UIButton>(g, "Intro Background");
 		intro.objectIntro = intro.panelManager.gameObject;
+		intro.englishText = Texts("Story", 3); intro.spanishText = Texts("Historia", 3); intro.germanText = Texts("Geschichte", 3);
 		Button(g.FindChild("Help Panel Keys Manager").FindChild("Help Panel Keys"), "helpKeyTouch", pause);
 		// "Talking Script": its panel "Panel Talking" of "Dialog Manager" (closed by a button there) and the joysticks it hides.
 		var talk = Child<TalkingScript>(g, "Talking Script");
@@ -226,7 +236,7 @@ public static class World
 		foreach (var m in new[] { "showPanel", "hidePanel", "closeHelpPanel", "touchUseButton" }) Button(g, m, stats);
 	}
 	static string[] Texts(string what, int n) => Many(n, i => what + " " + i);
-	static void Button(Transform parent, string method, MonoBehaviour target)
+	public static void Button(Transform parent, string method, MonoBehaviour target)
 	{
 		var b = Child<UIButton>(parent, method);
 		b.scriptWithMethodToInvoke = target;
@@ -249,6 +259,7 @@ public static class World
 		score.AddComponent<Score>().spriteObj = Child<SpriteText>(Child(score.transform, "Score Panel").transform, "Score Text");
 		score.transform.FindChild("Score Panel").gameObject.active = false;
 		var mana = gm.prefabMana.gameObject.AddComponent<ManaFollowPlayer>();
+		gm.prefabMana.gameObject.AddComponent<SphereCollider>().isTrigger = true;
 		mana.glowPrefab = Prefab("Mana Glow");
 		mana.SFXPickUp = Clip();
 		var spells = Tag(Child(t, "Spell Manager", typeof(SpellManager)), "SpellManager").GetComponent<SpellManager>();
@@ -303,13 +314,12 @@ public static class World
 		return log.ToString();
 	}
 
-	// An enemy as a level holds it: T (with NavMeshAgent, BoxCollider, Rigidbody) of `type`, an Animation holding `clips`
-	// (comma-separated), `hit` its hit clip, sounds, a "Health Bar" child and a "Weapon" child (layer 23). Set any other
-	// field before Awake: build it in a level's action.
+	// An enemy as a level holds it: T (with BoxCollider, Rigidbody, NavMeshAgent off until the battle) of `type`, an
+	// Animation holding `hit` (its hit clip) and `clips` (comma-separated), sounds, a "Health Bar" child and a "Weapon"
+	// child (layer 23). Set any other field before Awake: build it in a level's action.
 	public static T Enemy<T>(Vector3 at, EnemyAI.Enemies type, string hit, string clips) where T : EnemyAI
 	{
 		var go = Root(typeof(T).Name, typeof(Animation), typeof(T));
-		go.transform.position = at;
 		var anim = go.GetComponent<Animation>();
 		foreach (var c in (hit + "," + clips).Split(',')) anim.AddClip(new AnimationClip { name = c }, c);
 		var e = go.GetComponent<T>();
@@ -321,6 +331,8 @@ public static class World
 		var weapon = Child<EnemyWeaponHitPlayer>(go.transform, "Weapon");
 		weapon.gameObject.layer = 23;
 		weapon.enemyObject = go.transform;
+		go.GetComponent<NavMeshAgent>().enabled = false;
+		go.transform.position = at;
 		return Done(go, true).GetComponent<T>();
 	}
 
