@@ -1151,7 +1151,7 @@ public class PlayerMain : MonoBehaviour {
 				spriteHitPoints.Text = "1 hit";
 			} else {
 				if (enemyKilled) {
-					int lastCombo = UnityEngine.Random.Range(1, 8);
+					int lastCombo = UnityEngine.Random.Range(1, 9);
 					switch(lastCombo) {
 						case 1:
 							spriteHitPoints.Text = "Nice!";
@@ -2420,7 +2420,7 @@ public class PlayerMain : MonoBehaviour {
 			yield return new WaitForSeconds(0.5f);
 		} else {
 			if (ancientPowerCameraObj.enabled) {
-				StopCoroutine("MakeArcaneMissile");
+				StopCoroutine("MakeLightningBall");
 			} else {
 				yield return new WaitForSeconds(1.6f);
 			}
@@ -3009,7 +3009,7 @@ public class PlayerMain : MonoBehaviour {
 			
 			// The voice clip is picked at random, bumping the index once to avoid an immediate
 			// repeat of the last clip.
-			int randomSFX = UnityEngine.Random.Range(0, 9);
+			int randomSFX = UnityEngine.Random.Range(0, 10);
 			
 			if (randomSFX == lastAttackSFX) {
 				if (randomSFX == 9) {

@@ -13,8 +13,8 @@ public class dragDropSpells : MonoBehaviour
 		if ( spellManager == null )
 		{
 			spellManager = (GameObject.Find( "Spell Manager" )).GetComponent<SpellManager>(); 
-			showBookScript = (GameObject.Find ( "showBook" )).GetComponent<showBook>();
 		}
+		showBookScript = (GameObject.Find ( "showBook" )).GetComponent<showBook>();
 	}
 	
 	private void OnEZDragDrop( EZDragDropParams parms )

@@ -1,7 +1,7 @@
 // Stand-in for the EZ GUI plug-in: controls that hold their text, colour, value and hidden state, panel managers, text fades.
 // The console is the screen: a SpriteText writes each text it shows as one line, "[SpriteText <object name>] <text>".
 // Device side, for the host and tests:
-//   control.Tap()                    (UIButton, UIButton3D, UISlider) a finger tap: the input delegates get PRESS, RELEASE
+//   control.Tap()                    (UIButton, UIButton3D, UISlider; not while hidden) a finger tap: the input delegates get PRESS, RELEASE
 //                                    and TAP (targetObj = the control), then the value-changed delegates run, then
 //                                    methodToInvoke is sent by name to scriptWithMethodToInvoke's object (private methods too).
 //   slider.Slide(float value)        a finger moves the slider: sets Value and runs the value-changed delegates.
@@ -92,6 +92,7 @@ public abstract class UIControl : MonoBehaviour, IUIObject {
 	public virtual void AddValueChangedDelegate(EZValueChangedDelegate del) { changedDelegates += del; }
 
 	public void Tap() {
+		if (hidden) return; // a hidden control is not drawn, so no finger can reach it
 		SendInput(POINTER_INFO.INPUT_EVENT.PRESS);
 		SendInput(POINTER_INFO.INPUT_EVENT.RELEASE);
 		SendInput(POINTER_INFO.INPUT_EVENT.TAP);

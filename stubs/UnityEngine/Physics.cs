@@ -49,16 +49,27 @@ namespace UnityEngine {
 		}
 	}
 
-	// Moves its transform as told; always grounded.
+	// Moves its transform as told, but not down while grounded: grounded while another solid collider reaches within 0.1
+	// below its bottom.
 	public class CharacterController : Collider {
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
 		public float stepOffset = 0.3f;
 
-		public bool isGrounded { get { return true; } }
+		public bool isGrounded {
+			get {
+				Vector3 min, max;
+				GetBounds(out min, out max);
+				Vector3 foot = new Vector3((min.x + max.x) / 2, min.y, (min.z + max.z) / 2);
+				return Array.Exists(Physics.OverlapSphere(foot, 0.1f, -1), c => c != this && !c.isTrigger);
+			}
+		}
 
-		public void Move(Vector3 motion) { transform.position += motion; }
+		public void Move(Vector3 motion) {
+			if (motion.y < 0 && isGrounded) motion.y = 0;
+			transform.position += motion;
+		}
 
 		// speed in units a second; y is ignored.
 		public bool SimpleMove(Vector3 speed) {
