@@ -18,11 +18,14 @@ public class BarbarianAI : EnemyAI
 	{
 		startAllDynamicMana();
 		GameManager.bossFight = true;
+		musicScript = GameObject.Find("Music Manager").GetComponent<MusicController>();
 		musicScript.playMusic(5);
 		reAssignComponents();
 		healthProgressBar.Hide(false);
 		showAllMeshRenderers(true);
 		battleStarted = true;
+		gameObject.layer = 14;
+		enabled = true;
 		AIAgent.enabled = true;
 	}
 	
@@ -30,9 +33,6 @@ public class BarbarianAI : EnemyAI
 	{ 
 		thisTransform = transform;
 		AIAgent = GetComponent<NavMeshAgent>();
-		GameObject MusicManager = GameObject.Find("Music Manager");
-		// Needs a scene object named "Music Manager" carrying a MusicController, or this throws.
-		musicScript = MusicManager.GetComponent<MusicController>();   
 	}
 	
 	void attack()

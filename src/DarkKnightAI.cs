@@ -43,7 +43,7 @@ public class DarkKnightAI : EnemyAI
 			AIAgent.Stop();
 			playingFootSteps = false;
 			CancelInvoke();
-			animation.CrossFade("emotion"+Random.Range(1,2));	
+			animation.CrossFade("emotion"+Random.Range(1,3));	
 			//calculate player direction
 			Vector3 targetPos = new Vector3(target.position.x, thisTransform.position.y,target.position.z);
 			thisTransform.LookAt(targetPos);
@@ -129,7 +129,7 @@ public class DarkKnightAI : EnemyAI
 			AIAgent.Stop();
 			AIAgent.enabled = false;
 		}
-		animation.CrossFade("death"+Random.Range(1,2));	
+		animation.CrossFade("death"+Random.Range(1,3));	
 		playerScript.fadeCameraScript.CameraFadeIn();
         // The cut-scene and ally activation start 0.5 s after the camera fade begins.
         StartCoroutine("startCutScene");

@@ -187,7 +187,7 @@ public class DarkMageAI : EnemyAI
 			AIAgent.Stop();
 			AIAgent.enabled = false;
 		}
-		animation.CrossFade("once death-"+Random.Range(1,2));	
+		animation.CrossFade("once death-"+Random.Range(1,3));	
 		
 		// gameEnd keeps the ending from starting twice; without an endGameScript, death starts no
 		// ending.

@@ -129,6 +129,8 @@ public class EnemyAI : MonoBehaviour
 
 	private int totalDynamicMana;
 
+	protected bool lastAttackWasMagic;
+
 	public bool throwManaWhenDie = true;
 	public int howManyManaWhenDie = 10;
 
@@ -498,6 +500,7 @@ public class EnemyAI : MonoBehaviour
 			health = health * 3;
 			weaponDamage = weaponDamage * 3;
 			speed = speed + 1;
+			AIAgent.speed = AIAgent.speed + 1;
 			attackRate = attackRate - 1;
 			howManyManaWhenDie = howManyManaWhenDie * 2;
 			enemyLevel = enemyLevel + 2;
@@ -507,6 +510,7 @@ public class EnemyAI : MonoBehaviour
 			health = health * 5;
 			weaponDamage = weaponDamage * 5;
 			speed = speed + 2;
+			AIAgent.speed = AIAgent.speed + 2;
 			attackRate = attackRate - 2;
 			howManyManaWhenDie = howManyManaWhenDie * 3;
 			enemyLevel = enemyLevel + 3;
@@ -712,6 +716,7 @@ public class EnemyAI : MonoBehaviour
 
 	protected void delHealth(float howMany, Vector3 hitPosition, int fromLayer) {
 		
+		lastAttackWasMagic = (fromLayer == 13);
 		health -= howMany;
 
 		if(health <= 0.0f)

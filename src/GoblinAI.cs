@@ -5,7 +5,6 @@ using UnityEngine;
 /// the first approach within 200 units.
 /// </summary>
 public class GoblinAI : EnemyAI {
-	private bool lastAttackWasMagic;
 	public bool allowJumping = true;
 	public bool playIdleBreakAnimation = true;
 

@@ -7,20 +7,13 @@ using System.Collections;
 public class GoblinArcherAI : EnemyAI {
 	public enum Arrows { normal, fire };
 
-	private bool lastAttackWasMagic;
-
 	public Transform arrowObject;
 	public Transform arrowPosition;
-	private Transform arrowPoint;
 	public Arrows typeArrow;
 	public bool allowJumping = true;
 	public bool playIdleBreakAnimation = true;
 	public float arrowSpeed = 10.0f;
 
-	void Awake() {
-		// Necesario recoger el arrowPoint con el awake ya que es instanciado
-		arrowPoint = GameObject.Find("Player Arrow Point").transform;
-	}
 	public override bool imAttacking() {
 		if(animation.IsPlaying("arch attack")) {
 			return true;
@@ -48,7 +41,7 @@ public class GoblinArcherAI : EnemyAI {
 		yield return new WaitForSeconds(1.25f);
 		
 		// The spawn point is re-aimed at the player's arrow point for every shot.
-		arrowPosition.LookAt(arrowPoint.position);
+		arrowPosition.LookAt(GameObject.Find("Player Arrow Point").transform.position);
 		Transform newArrow = (Transform)Instantiate(arrowObject, arrowPosition.position, arrowPosition.rotation);
 
 		if(typeArrow == Arrows.fire) {

@@ -42,10 +42,6 @@ public class KimeraAI : EnemyAI {
 	public DialogManager dialogManagerScript;
 
 	void Awake() {
-		fadeCameraObject = GameObject.Find("Fade Script").GetComponent<FadeScript>();
-		mainCameraObj = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
-		musicScript = GameObject.Find("Music Manager").GetComponent<MusicController>();
-
 		totalSpecialAttacks = specialAttackPrefabs.Length;
 
 		// The barriers sit on the parent object and are destroyed when the battle starts.
@@ -99,6 +95,10 @@ public class KimeraAI : EnemyAI {
 	}
 	
 	public override void startBattle() {
+		fadeCameraObject = GameObject.Find("Fade Script").GetComponent<FadeScript>();
+		mainCameraObj = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+		musicScript = GameObject.Find("Music Manager").GetComponent<MusicController>();
+
 		// Remover las barreras
 		Destroy(blockCollider);
 		Destroy(blockRigidbody);

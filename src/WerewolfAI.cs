@@ -30,6 +30,7 @@ public class WerewolfAI : EnemyAI {
 		
 		gameObject.layer = 14;
 		
+		enabled = true;
 		AIAgent.enabled = true;
 	}
 	
