@@ -87,6 +87,8 @@ public class ManaFollowPlayer : MonoBehaviour {
 				glowEffect = PoolManager.Pools["Effects"].Spawn(glowPrefab,glowPos,thisTransform.rotation);		
 				// Parented to the player so the glow follows them.
 				glowEffect.parent = GameManager.playerTransform;
+				// Runs on the player: this pickup is inactive once despawned.
+				playerScript.StartCoroutine(despawnGlow());
 						
 				// SFX
 				AudioSource.PlayClipAtPoint(SFXPickUp,GameManager.playerTransform.position,0.4f);

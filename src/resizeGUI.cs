@@ -53,8 +53,8 @@ public class resizeGUI : MonoBehaviour {
                 if (leftJoystick != null && i == 1) {
                     if(playerScript == null)
                         playerScript = GameManager.playerTransform.GetComponent<PlayerMain>();
-                    playerScript.jBTextureW = newWidthScale;
-                    playerScript.jBTextureH = newHeightScale;
+                    playerScript.jBTextureW = screenWidth * playerScript.jBTextureW / originalWidth;
+                    playerScript.jBTextureH = screenHeight * playerScript.jBTextureH / originalHeight;
                 }
           
                 EZScreenPlacement screenPlace = objectToResize [i].GetComponent<EZScreenPlacement> ();

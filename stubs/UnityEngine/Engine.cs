@@ -33,7 +33,7 @@ namespace UnityEngine {
 			loadIndex = null; loadOp = null; deferred = false; time = 0; frame = 0;
 		}
 
-		// One frame: Start, Update, Invokes, coroutines, LateUpdate, engine components, Destroy, level load.
+		// One frame: Start, Update, Invokes, coroutines, LateUpdate, engine components, camera renders, OnGUI, Destroy, level load.
 		internal static void Frame() {
 			frame++;
 			var bs = objects.SelectMany(g => g.components.OfType<Behaviour>()).ToArray();
@@ -43,6 +43,10 @@ namespace UnityEngine {
 			RunCoroutines();
 			foreach (var b in bs) if (b is MonoBehaviour m && m.isOn && m.started && !m.destroyed) Message(m, "LateUpdate");
 			foreach (var b in bs) if (b.isOn && !b.destroyed) b.EngineUpdate();
+			foreach (var c in bs.OfType<Camera>()) if (c.isOn && !c.destroyed) // each enabled camera renders: its scripts hear it
+				foreach (var phase in new[] { "OnPreRender", "OnPostRender" })
+					foreach (var m in c.go.components.OfType<MonoBehaviour>().ToArray()) if (m.isOn && !m.destroyed) Message(m, phase);
+			foreach (var b in bs) if (b is MonoBehaviour m && m.isOn && m.started && !m.destroyed) Message(m, "OnGUI");
 			for (int i = 0; i < doomed.Count; i++)
 				if (doomed[i].Value <= time + Eps) { var o = doomed[i].Key; doomed.RemoveAt(i--); DestroyNow(o); }
 			if (loadIndex != null) Load();

@@ -82,7 +82,7 @@ namespace UnityEngine {
 	}
 
 	public static class GUILayout {
-		public static void Label(string text, params GUILayoutOption[] options) {}
+		public static void Label(string text, params GUILayoutOption[] options) { Console.WriteLine("[GUILayout.Label] " + text); } // the console is the screen
 	}
 
 	public sealed class GUILayoutOption {}
