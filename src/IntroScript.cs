@@ -63,6 +63,10 @@ public class IntroScript : MonoBehaviour {
 	
 		musicControllerScript = GameObject.Find("Music Manager").GetComponent<MusicController>();
 		playerScript = GameManager.playerTransform.GetComponent<PlayerMain>();
+		// The cameras come with the Camera prefab, which this GUI prefab cannot reference.
+		mainCamera = playerScript.getMainCameraObj();
+		overlayCamera = GameObject.Find("Overlay Camera").GetComponent<Camera>();
+		UICamera = GameObject.Find("UI Camera");
 		
 		talkingScript = GameObject.Find("Talking Script").GetComponent<TalkingScript>();
 		levelNameTextScript = GameObject.Find("Level Name Text").GetComponent<LevelNameText>();
@@ -211,6 +215,7 @@ public class IntroScript : MonoBehaviour {
 			if(levelNameTextScript != null){
 				levelNameTextScript.startToShowLevelText();
 			}
+			StartCoroutine("showTalkingDialog");
 		}
 	}
 	

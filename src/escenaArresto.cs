@@ -10,7 +10,7 @@ public class escenaArresto : MonoBehaviour {
 
 	public	Camera		camCutScene;
 
-	void Awake(){
+	void Start(){
 		playerScript = GameManager.playerTransform.GetComponent<PlayerMain>();
 	}
 
