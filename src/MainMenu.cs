@@ -358,9 +358,6 @@ public class MainMenu : MonoBehaviour {
 
 	// Start
 	void Start () {
-		// Default difficulty until the player picks another.
-		gameController.difficultyToLoad = 1;
-
 		// Set Credits Text
 		creditsText.Text = string.Empty;
 		

@@ -135,7 +135,8 @@ public class WhenLevelLoads : MonoBehaviour
 	public void freeBasicAssets()
 	{
 		// Unload(false) frees each bundle but keeps objects already instantiated from it. All four
-		// WWW fields must be non-null, so this fails after level 2 cleanup has cleared them.
+		// WWW fields must be non-null: level 2 cleanup calls this before it clears them, so the
+		// next game can load the same bundles again.
 		PlayerAsset.assetBundle.Unload( false );
 		CameraAsset.assetBundle.Unload( false );
 		GUIAsset.assetBundle.Unload( false );
@@ -192,7 +193,6 @@ public class WhenLevelLoads : MonoBehaviour
 				continuesToLoad				= (int) dbReturn.GetValue(26);
 
 				rowsFounded++;
-				dbReturn.Read();
 			}
 			// An empty table leaves every *ToLoad field at its previous value and marks that there
 			// is no save.
@@ -277,6 +277,7 @@ public class WhenLevelLoads : MonoBehaviour
 		loadGamePreferences();
 		if( savedGame ) // Assign values on save file
 		{
+			assignDifficulty( difficultyToLoad );
 			GameManager.checkpointToLoad	= checkpointToLoad;
 			GameManager.experience			= experienceToLoad;
 			GameManager.physicPoints		= skillPointsToLoad;
@@ -347,13 +348,13 @@ public class WhenLevelLoads : MonoBehaviour
 		}
 
 		// Level 1 is the menu scene, which must contain an object named "Controller" with
-		// MainMenu. The database is re-read so the menu sees the latest save.
+		// MainMenu. Awake has read the saves: a second read would take a first run's default
+		// row for a save.
 		if( level == 1 )
 		{
 			if( mainMenuScript == null )
 				mainMenuScript = GameObject.Find( "Controller" ).GetComponent<MainMenu>();
 			mainMenuScript.unlockDifficulty();
-			loadDataFromDatabase();
 			loadFromMainMenu = true;
 		}
 
@@ -377,6 +378,7 @@ public class WhenLevelLoads : MonoBehaviour
 				}
 				Resources.UnloadUnusedAssets();
 				// The bundles must be set again before the next loadAssets call.
+				freeBasicAssets();
 				PlayerAsset = null;
 				CameraAsset = null;
 				GUIAsset = null;
