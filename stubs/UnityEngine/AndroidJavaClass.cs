@@ -1,17 +1,12 @@
-// Stand-in for Unity's AndroidJavaObject and AndroidJavaClass: the device stand-in; external storage is "mounted", other calls give default values.
+// Stand-in for Unity's AndroidJavaObject and AndroidJavaClass: there is no Java here, so every call throws, as off a device.
 namespace UnityEngine {
 	public class AndroidJavaObject {
-		readonly string className;
-
-		public AndroidJavaObject(string className) { this.className = className; }
-
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) {
-			if (className == "android.os.Environment" && methodName == "getExternalStorageState") return (ReturnType)(object)"mounted";
-			return default(ReturnType);
+			throw new System.Exception("JNI: no Java VM to call " + methodName + " (not an Android device)");
 		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {
-		public AndroidJavaClass(string className) : base(className) {}
+		public AndroidJavaClass(string className) {}
 	}
 }
