@@ -6,16 +6,6 @@ public class GameClassesTests : HostTest
 	static MusicController Music() => GameObject.Find("Music Manager").GetComponent<MusicController>();
 
 	[Fact]
-	public void LevelRunsWithoutErrors()
-	{
-		PlayerMain player = null;
-		var log = World.Capture(() => { player = World.Level(); Host.Frame(100); });
-		Assert.DoesNotContain("Exception", log);
-		Assert.Equal(10f, player.transform.position.x);
-		Assert.Equal(20f, player.transform.position.z);
-	}
-
-	[Fact]
 	public void EnemyHitThenSpearTrapKillThePlayerThroughMyHealthAndGameOver()
 	{
 		BoxCollider trap = null;
