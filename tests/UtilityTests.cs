@@ -181,7 +181,11 @@ public class UtilityTests : HostTest
 		var bar = World.Root("Debug bar", typeof(UIProgressBar), typeof(Debugtest));
 		bar.GetComponent<Debugtest>().progressBar = bar.GetComponent<UIProgressBar>();
 		bar.active = true;
+		var staff = World.Root("Staff", typeof(Rigidbody), typeof(WeaponCollision));
+		staff.GetComponent<Rigidbody>().velocity = Vector3.up;
+		staff.active = true;
 		var screen = Output(() => Host.Frame());
+		Assert.Equal(Vector3.zero, staff.GetComponent<Rigidbody>().velocity);
 		Assert.Null(crate.GetComponent<BoxCollider>());
 		Assert.Equal("https://play.google.com/store/apps/details?id=com.example.game", Host.openedUrl);
 		Assert.Contains("0.4", screen);

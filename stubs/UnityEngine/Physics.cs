@@ -94,7 +94,7 @@ namespace UnityEngine {
 		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
 		public void AddTorque(Vector3 torque, ForceMode mode) {}
 		public void AddRelativeTorque(Vector3 torque, ForceMode mode) {}
-		public void Sleep() {}
+		public void Sleep() { velocity = Vector3.zero; } // no simulation: a sleeping body just stops
 	}
 
 	// Built by the host for OnCollision messages.
