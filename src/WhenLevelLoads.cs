@@ -377,8 +377,8 @@ public class WhenLevelLoads : MonoBehaviour
 					}
 				}
 				Resources.UnloadUnusedAssets();
-				// The bundles must be set again before the next loadAssets call.
 				freeBasicAssets();
+				// The bundles must be set again before the next loadAssets call.
 				PlayerAsset = null;
 				CameraAsset = null;
 				GUIAsset = null;
