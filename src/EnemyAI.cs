@@ -629,6 +629,7 @@ public class EnemyAI : MonoBehaviour
 					thisTransform.position = tornadoTransform.position;
 					thisTransform.parent = tornadoTransform;
 					activateNavigation(false);
+					animation.CrossFade(tornadoAnimation.name);
 				} else {
 					hitPosition = coli.ClosestPointOnBounds(thisTransform.position);
 					showImmune(hitPosition);

@@ -12,13 +12,11 @@ public class UnderworldWarriorAI : EnemyAI {
 	
 	private float delaySlash = 0.5f;
 	/// <summary>
-	/// Resolves its own references in Awake, so they exist before the first Update.
+	/// Resolves its own references in Awake; the player ones come from EnemyAI.Start, before the first Update.
 	/// </summary>
 	void Awake() {
 		thisTransform = transform;
 		AIAgent = GetComponent<NavMeshAgent>();
-		target = GameManager.playerTransform;
-		playerScript = target.GetComponent<PlayerMain>();
 	}
 	
 	void attack() {

@@ -31,14 +31,20 @@ public class phase1Wizard : MonoBehaviour {
 	
 	void Awake(){
 		thisTransform=transform;
-		playerTransform=GameManager.playerTransform;
-		playerScript=playerTransform.GetComponent<PlayerMain>();
 		AIAgent=GetComponent<NavMeshAgent>();
-		mainCameraScript=mainCamera.GetComponent<CameraCollisions>();
 		// Higher layers win, so hit and block poses override thinking.
 		animation["thinking"].layer=1;	
 		animation["staffBlock"].layer=3;
 		animation["staffHit"].layer=5;
+	}
+	
+	// The player and its cameras come with the prefabs, after the level's objects wake.
+	void Start(){
+		playerTransform=GameManager.playerTransform;
+		playerScript=playerTransform.GetComponent<PlayerMain>();
+		mainCamera=playerScript.getMainCameraObj();
+		headCamera=playerScript.getHeadCameraObj();
+		mainCameraScript=mainCamera.GetComponent<CameraCollisions>();
 	}
 	
 	public void makeHit(float damage, Vector3 position, Quaternion rotation){
@@ -113,9 +119,8 @@ public class phase1Wizard : MonoBehaviour {
 	void MakeTeleport(){
 		AudioSource.PlayClipAtPoint(SFXTeleport, playerTransform.position);
 		Vector3 playerBehind=playerTransform.TransformDirection(Vector3.forward*-1);
-		// With the player unrotated this lands 3 units behind; the +1.5 on Z then leaves it 1.5
-		// behind.
-		Vector3 finalTeleport=playerTransform.TransformPoint(playerBehind*3);
+		// 3 units behind the player, whichever way it faces; the +1.5 on Z is world Z.
+		Vector3 finalTeleport=playerTransform.position+playerBehind*3;
 		finalTeleport.z+=1.5f;
 		thisTransform.position=finalTeleport;
 		Vector3 positionEffect=new Vector3(thisTransform.position.x,thisTransform.position.y+1.5f,thisTransform.position.z);

@@ -315,24 +315,26 @@ public class BossTests : HostTest
 	[Fact]
 	public void TrainingWizardChasesBlocksTeleportsAndEndsTheTraining()
 	{
-		var player = EnemyTests.Arena(() => { });
-		var go = World.Root("Wizard", typeof(NavMeshAgent), typeof(BoxCollider), typeof(Animation), typeof(phase1Wizard));
-		go.transform.position = new Vector3(10, 0, 35);
-		foreach (var clip in new[] { "thinking", "staffBlock", "staffHit", "run", "combatModeA", "idle", "die1" }) go.animation.AddClip(new AnimationClip(), clip);
-		var wizard = go.GetComponent<phase1Wizard>();
+		phase1Wizard wizard = null;
+		UIButton start = null;
+		var player = EnemyTests.Arena(() => {
+			var go = World.Root("Wizard", typeof(NavMeshAgent), typeof(BoxCollider), typeof(Animation), typeof(phase1Wizard));
+			go.transform.position = new Vector3(10, 0, 35);
+			foreach (var clip in new[] { "thinking", "staffBlock", "staffHit", "run", "combatModeA", "idle", "die1" }) go.animation.AddClip(new AnimationClip(), clip);
+			wizard = go.GetComponent<phase1Wizard>();
+			wizard.talkingCamera = World.Child<Camera>(null, "Talking Camera");
+			wizard.cameraWizard = World.Child<Camera>(null, "Wizard Camera");
+			wizard.talkingCamera.enabled = wizard.cameraWizard.enabled = false;
+			wizard.dialogPanelManager = World.Panels(null, "Wizard Panels", "End battle");
+			wizard.door = World.Child(null, "Door");
+			wizard.teleportEffect = World.Prefab("Wizard Teleport");
+			go.active = true;
+			start = World.Child<UIButton>(null, "Fight button");
+			start.scriptWithMethodToInvoke = wizard;
+			start.methodToInvoke = "startBattle";
+		});
+		var go = wizard.gameObject;
 		var body = go.GetComponent<Collider>();
-		wizard.mainCamera = GameObject.Find("Main Camera").GetComponent<Camera>();
-		wizard.headCamera = GameObject.Find("Head Camera").GetComponent<Camera>();
-		wizard.talkingCamera = World.Child<Camera>(null, "Talking Camera");
-		wizard.cameraWizard = World.Child<Camera>(null, "Wizard Camera");
-		wizard.talkingCamera.enabled = wizard.cameraWizard.enabled = false;
-		wizard.dialogPanelManager = World.Panels(null, "Wizard Panels", "End battle");
-		wizard.door = World.Child(null, "Door");
-		wizard.teleportEffect = World.Prefab("Wizard Teleport");
-		go.active = true;
-		var start = World.Child<UIButton>(null, "Fight button");
-		start.scriptWithMethodToInvoke = wizard;
-		start.methodToInvoke = "startBattle";
 		Host.Frame();
 		start.Tap();
 		Host.Frame();
@@ -346,10 +348,11 @@ public class BossTests : HostTest
 		Host.Frame();
 		Host.Trigger("Enter", body, EnemyTests.Weapon(player, 21));
 		Assert.True(go.animation.IsPlaying("staffBlock"));
+		player.transform.eulerAngles = new Vector3(0, 90, 0);	// facing +X
 		for (int i = 1; i <= 6; i++) {
 			Host.Trigger("Enter", body, EnemyTests.Spell("Fireball", go.transform.position));
 			Assert.Equal(i < 6, wizard.door.active);
-			Assert.True(go.transform.position.z < player.transform.position.z);	// behind the player
+			Assert.Equal(player.transform.position + new Vector3(-3, 0, 1.5f), go.transform.position);	// behind the player
 		}
 		Assert.Equal(12, go.layer);
 		Assert.False(player.enabled);

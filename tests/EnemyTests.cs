@@ -202,6 +202,8 @@ public class EnemyTests : HostTest
 			archer.arrowObject = World.Prefab("Arrow", typeof(Rigidbody), typeof(ArrowHitPlayer));
 			archer.arrowObject.GetComponent<ArrowHitPlayer>().fireEmitter = World.Child<ParticleSystem>(archer.arrowObject, "Fire");
 			archer.typeArrow = GoblinArcherAI.Arrows.fire;
+			archer.tornadoAnimation = archer.animation["falling"].clip;
+			archer.animation["falling"].wrapMode = WrapMode.Loop;
 		});
 		Host.Frame();
 		archer.startBattle();
@@ -218,12 +220,43 @@ public class EnemyTests : HostTest
 		Assert.Equal(100 - (8 * 1.5f - 5 * 0.65f / 6), GameManager.health, 3);	// a fire arrow
 		Host.Run(3f);
 		Assert.Single(arrows());	// the next shot, attackRate 3 s after the first
+		// The player's tornado: a despawnTornado whose child collider carries what it hits.
+		var prefab = World.Prefab("Tornado", typeof(Rigidbody), typeof(despawnTornado));
+		var funnel = World.Child<SphereCollider>(prefab, "Funnel");
+		funnel.tag = "Tornado";
+		funnel.gameObject.layer = 13;
+		prefab.GetComponent<despawnTornado>().colliderTransform = funnel.transform;
+		var tornado = PoolManager.Pools["Spells"].Spawn(prefab, archer.transform.position + Vector3.up * 2, Quaternion.identity);
+		Host.Trigger("Enter", archer.collider, tornado.FindChild("Funnel").collider);
+		Assert.True(archer.animation.IsPlaying("falling"));
+		Host.Run(3f);
+		Assert.Single(arrows());	// carried, it draws no more
 
 		archer.health = 5;
 		TapAttack();
 		Host.Frame();
 		Host.Trigger("Enter", archer.collider, Weapon(player, 21));
 		Assert.True(archer.animation.IsPlaying("die soft"));	// killed by the staff
+		Assert.Null(archer.transform.parent);	// dropped from the tornado, back on the ground
+		Assert.Equal(0, archer.transform.position.y);
+	}
+
+	[Fact]
+	public void UnderworldWarriorWakesInItsLevelBeforeThePlayerAndRunsAtIt()
+	{
+		UnderworldWarriorAI warrior = null;
+		PlayerMain player = null;
+		var log = World.Capture(() => player = Arena(() => {
+			warrior = World.Enemy<UnderworldWarriorAI>(new Vector3(10, 0, 40), EnemyAI.Enemies.UnderworldWarrior, "hit", "attack1,attack2,attack3,recover,dodge,jump,dead,idle,run");
+			warrior.slashTransform = warrior.transform;
+			warrior.SFXAttack = World.Many(3, i => World.Clip());
+		}));
+		Assert.DoesNotContain("Exception", log);
+		Host.Frame();
+		warrior.startBattle();
+		Host.Frame();
+		Assert.True(warrior.animation.IsPlaying("run"));
+		Assert.Equal(player.transform.position, warrior.GetComponent<NavMeshAgent>().destination);
 	}
 
 	[Fact]
