@@ -69,8 +69,10 @@ public class ManaFollowPlayer : MonoBehaviour {
 	}
 	
 	IEnumerator despawnGlow(){
+		// The glow it was started for: the pool may hand this pickup out again within the wait.
+		Transform glow = glowEffect;
 		yield return new WaitForSeconds(3.0f);	
-		PoolManager.Pools["Effects"].Despawn(glowEffect);
+		PoolManager.Pools["Effects"].Despawn(glow);
 	}
 
 	// Activate for Coli

@@ -26,11 +26,12 @@ public class MapScript : MonoBehaviour {
 		float time = 0.5f;
 		Vector3 startPos = cameraMap.position;
 		while(elapsedTime < time){
-			// Lerp stops short of t=1, so the camera can end just before the target.
+			// Lerp stops short of t=1; the camera is put on the target when the loop ends.
 			cameraMap.position = Vector3.Lerp(startPos, translate, (elapsedTime / time));
 			elapsedTime += Time.deltaTime;
 			yield return null;
 		}
+		cameraMap.position = translate;
 	}
 	public void centerMapNow(){
 		// Keeps the camera's current height and only moves it over the player's X and Z.

@@ -166,6 +166,7 @@ public class PreLoad : MonoBehaviour {
 				if(File.Exists(path)){
 					FileInfo fi = new FileInfo(path);
 					int _size = (int)fi.Length;
+					currentTotalSize += _size;
 					
 					if(_size==assetSize[i]){
 						PlayerPrefs.SetInt(assetToDownload[i], gameVersion);

@@ -67,6 +67,7 @@ public class endGame : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		playerScript = GameManager.playerTransform.GetComponent<PlayerMain>();
+		musicManagerScr = GameObject.Find("Music Manager").GetComponent<MusicController>();
 		cutSceneScript.changeTarget = GameManager.playerTransform;
 		// Disabled so LateUpdate idles until the crystals are activated.
 		enabled = false;

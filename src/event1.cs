@@ -10,7 +10,6 @@ public class event1 : MonoBehaviour {
 	private	EnemyAI[]	scriptsToActivate;
 
 	void Awake(){
-		MusicControllerScript = MusicControllerObject.GetComponent<MusicController>();
 		totalObjects = objectsToActivate.Length;
 		scriptsToActivate = new EnemyAI[totalObjects];
 
@@ -19,6 +18,12 @@ public class event1 : MonoBehaviour {
 			// Every object needs an EnemyAI, or activateEvent fails on the null entry.
 			scriptsToActivate[i] = objectsToActivate[i].GetComponent<EnemyAI>();
 		}
+	}
+
+	// "Music Manager" comes with the Managers prefab, after the level's objects wake.
+	void Start(){
+		MusicControllerObject = GameObject.Find("Music Manager").transform;
+		MusicControllerScript = MusicControllerObject.GetComponent<MusicController>();
 	}
 
 	void activateEvent(){

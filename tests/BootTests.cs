@@ -101,13 +101,14 @@ public class BootTests : HostTest, IClassFixture<ContentServerFixture>
 	{
 		server.Serve("resume.obb", new byte[300000]);
 		File.WriteAllBytes(Local("resume.obb"), Bytes(100000, 1));
-		SetPrefs(10, "resume.obb");
+		SetPrefs(10);	// cut off: its key is written only when it completes
 		var boot = Start.BuildBootScene(new[] { "resume.obb" }, new[] { 300000 });
 		Assert.Equal(1f / 3, boot.progressBar.Value, 3);
 		boot.installButton.Tap();
 		RunUntil(() => !boot.startButton.IsHidden());
 		var file = File.ReadAllBytes(Local("resume.obb"));
 		Assert.Equal(300000, file.Length);
+		Assert.Equal("300000 / 300000", boot.totalText.Text);
 		Assert.Equal(new byte[] { 1, 0 }, new[] { file[99999], file[100000] });
 		Assert.Equal(new[] { "GET /10/resume.obb 206 Partial Content" }, server.Requests("resume.obb"));
 	}

@@ -282,7 +282,6 @@ public class BossTests : HostTest
 			foreach (var clip in new[] { "WizardFireBallSpell", "WizardCombatReadyA" }) ending.druid.animation.AddClip(new AnimationClip(), clip);
 			mage.endGameScript = ending;
 		});
-		ending.musicManagerScr = Music;
 		Host.Frame();
 		Host.Trigger("Enter", trigger.collider, player.collider);
 		Assert.True(GameManager.bossFight);

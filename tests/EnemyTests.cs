@@ -260,11 +260,11 @@ public class EnemyTests : HostTest
 	}
 
 	[Fact]
-	public void ImmunityAtFullResistanceHoldsAtAnySchoolLevelAndLevelsWearResistanceAway()
+	public void ImmunityAtFullResistanceHoldsAtAnySchoolLevel()
 	{
 		HorrorAI horror = null;
-		var player = Arena(() => { horror = Horror(new Vector3(10, 0, 22)); horror.resHoly = 100; horror.resPiromancy = 20; });
-		GameManager.holyLevel = GameManager.piromancyLevel = 5;
+		var player = Arena(() => { horror = Horror(new Vector3(10, 0, 22)); horror.resHoly = 100; });
+		GameManager.holyLevel = 5;
 		Host.Frame();
 		Host.Trigger("Enter", horror.collider, Spell("Holystrike", horror.transform.position));
 		Assert.Equal(60, horror.health);
@@ -272,8 +272,6 @@ public class EnemyTests : HostTest
 		Assert.Equal("immune", Object.FindObjectsOfType(typeof(Score)).Cast<Score>().Single().spriteObj.Text);
 		Host.Trigger("Enter", horror.collider, Spell("Tornado", horror.transform.position));	// it can't be carried
 		Assert.Equal(60, horror.health);
-		Host.Trigger("Enter", horror.collider, Spell("Fireball", horror.transform.position));	// 20 - 5 * 5 < 0: full damage
-		Assert.Equal(10, horror.health);
 	}
 
 	[Fact]

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -84,8 +85,16 @@ public class ManaTests : HostTest
 		Assert.False(PoolManager.Pools["Effects"].IsSpawned(pickup));
 		var glow = player.FindChild("Mana Glow(Clone)");
 		Assert.True(glow.gameObject.active);
-		Host.Run(3.1f);
+		Host.Run(1f);
+		// The pool hands the same pickup out again and it is taken within the first glow's 3 s.
+		Assert.Same(pickup, PoolManager.Pools["Effects"].Spawn(gm.prefabMana, player.position, Quaternion.identity));
+		Host.Trigger("Enter", pickup.GetComponent<Collider>(), player.GetComponent<CharacterController>());
+		var second = player.Cast<Transform>().Single(t => t.name == glow.name && t != glow);
+		Host.Run(2.1f);
 		Assert.False(glow.gameObject.active);
+		Assert.True(second.gameObject.active);
+		Host.Run(1f);
+		Assert.False(second.gameObject.active);
 	}
 
 	[Fact]

@@ -68,8 +68,7 @@ public class MapTests : HostTest
 		Assert.Equal(20 + 0.6f, mapCamera.transform.position.z, 3);
 		Tap(map, "centerMap");
 		Host.Run(1);
-		Assert.Equal(10, mapCamera.transform.position.x, 0);
-		Assert.Equal(20, mapCamera.transform.position.z, 0);
+		Assert.Equal(new Vector3(10, 200, 20), mapCamera.transform.position);	// on the player, not short of it
 
 		Tap(map, "closeMap");
 		Host.Frame();

@@ -144,12 +144,25 @@ public class MenuTests : HostTest
 		return rows.ToArray();
 	}
 
-	static void Sql(string query)
+	// SQL on the save store, with its values as parameters @0, @1, ...
+	static void Sql(string query, params object[] values) => new Store().Sql(query, values);
+	class Store : dbAccess
 	{
-		var db = new dbAccess();
-		db.openDatabase();
-		db.execQuery(query);
-		db.closeDatabase();
+		public void Sql(string query, object[] values)
+		{
+			openDatabase();
+			using (var command = dbConn.CreateCommand()) {
+				command.CommandText = query;
+				for (int i = 0; i < values.Length; i++) {
+					var value = command.CreateParameter();
+					value.ParameterName = "@" + i;
+					value.Value = values[i];
+					command.Parameters.Add(value);
+				}
+				command.ExecuteNonQuery();
+			}
+			closeDatabase();
+		}
 	}
 
 	// A later run of the game on the same device: a fresh engine and fresh statics over a copy of the last run's files
@@ -196,9 +209,9 @@ public class MenuTests : HostTest
 		Assert.Empty(Rows("diff"));
 		Assert.Equal(Color.gray, menu.difHardText.color);
 
-		Sql("UPDATE saves SET scene = 5, checkpoint = 2, difficulty = 3, experience = 1200, health = 87.5, continues = 1");
-		Sql("INSERT INTO diff VALUES (1)");
-		Sql("INSERT INTO diff VALUES (2)");
+		Sql("UPDATE saves SET scene = @0, checkpoint = @1, difficulty = @2, experience = @3, health = @4, continues = @5", 5, 2, 3, 1200, 87.5, 1);
+		Sql("INSERT INTO diff VALUES (@0)", 1);
+		Sql("INSERT INTO diff VALUES (@0)", 2);
 		Restart();
 		menu = Boot();
 		var gc = Controller();
@@ -225,7 +238,7 @@ public class MenuTests : HostTest
 		db.createTable(db.tableSavesName, db.tableSavesFields, db.tableSavesTypes);
 		db.createTable(db.tableDiffName, db.tableDiffFields, db.tableDiffTypes);
 		db.closeDatabase();
-		Sql("INSERT INTO diff VALUES (1)");
+		Sql("INSERT INTO diff VALUES (@0)", 1);
 		var menu = Boot();
 		Assert.True(menu.bContinue.IsHidden());
 		Host.Run(0.3f);
@@ -387,7 +400,7 @@ public class MenuTests : HostTest
 	public void ContinueBringsTheSavedGameUpAtItsCheckpoint()
 	{
 		Boot();
-		Sql("UPDATE saves SET scene = 6, checkpoint = 2, difficulty = 2, experience = 700, strength = 14, health = 60, maxhealth = 120, playerlevel = 3, continues = 2");
+		Sql("UPDATE saves SET scene = @0, checkpoint = @1, difficulty = @2, experience = @3, strength = @4, health = @5, maxhealth = @6, playerlevel = @7, continues = @8", 6, 2, 2, 700, 14, 60, 120, 3, 2);
 		Restart();
 		Content();
 		Boot().bContinue.Tap();
@@ -511,7 +524,7 @@ public class MenuTests : HostTest
 		World.Level(4);
 		var cases = new[] { (2, 7, GameManager.gameDifficulty.hard, 3), (9, 9, GameManager.gameDifficulty.normal, 5), (4, 0, GameManager.gameDifficulty.heroic, 0) };
 		foreach (var (difficulty, continues, expected, left) in cases) {
-			Sql("UPDATE saves SET difficulty = " + difficulty + ", continues = " + continues);
+			Sql("UPDATE saves SET difficulty = @0, continues = @1", difficulty, continues);
 			Restart();
 			GameManager.difficulty = GameManager.gameDifficulty.hardcore; // as a game before in the session leaves it
 			World.Level(4);
@@ -550,7 +563,7 @@ public class MenuTests : HostTest
 		LoaderScene();
 		World.Level(8);
 		Sql("CREATE TABLE diff(completed INT PRIMARY KEY)");
-		Sql("INSERT INTO diff VALUES (1)");
+		Sql("INSERT INTO diff VALUES (@0)", 1);
 		EndGame();
 		var log = World.Capture(() => RunUntilLevel(1));
 		Assert.Contains("Sqlite exception", log);

@@ -344,6 +344,12 @@ public class PlayerTests : HostTest
 		var before = main.transform.position;
 		Host.Run(1f);
 		Assert.NotEqual(before, main.transform.position); // circles the body
+		// Dead: further damage is ignored and the death path does not run twice.
+		player.SendMessage("OnDamage", 10f);
+		player.getEnemyHit(10, t.position, Quaternion.identity);
+		player.instantKill();
+		Assert.Equal(0f, GameManager.health);
+		Assert.Equal(4, GameManager.continues);
 
 		GameObject.Find("Continue button").GetComponent<UIButton>().Tap();
 		Assert.Null(GameObject.Find("Panel Death"));

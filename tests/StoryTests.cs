@@ -161,6 +161,7 @@ public class StoryTests : HostTest
 		Transform guard = null;
 		Camera arrestCam = null;
 		HorrorAI[] enemies = null;
+		GameObject ambush = null;
 		var player = Level(5, () => {
 			guard = Point("Guard", 30, 0, 40);
 			arrestCam = World.Root("Arrest Camera", typeof(Camera), typeof(cutSceneCamera)).GetComponent<Camera>();
@@ -174,6 +175,9 @@ public class StoryTests : HostTest
 			// The ambush's enemies wait with their agents on: event1 only enables their scripts.
 			enemies = World.Many(2, i => World.Enemy<HorrorAI>(new Vector3(5 + 10 * i, 0, 40), EnemyAI.Enemies.Horror, "Hit", "AttackA,AttackB,Death,Idle,IdleB,Walk"));
 			foreach (var e in enemies) e.GetComponent<NavMeshAgent>().enabled = true;
+			ambush = World.Root("Ambush Trigger", typeof(BoxCollider), typeof(event1));
+			ambush.GetComponent<event1>().objectsToActivate = Array.ConvertAll(enemies, e => e.transform);
+			ambush.active = true;
 		});
 		var body = player.GetComponent<CharacterController>();
 		Host.Trigger("Enter", arrest, new GameObject("Rock").AddComponent<BoxCollider>());
@@ -188,11 +192,6 @@ public class StoryTests : HostTest
 		Host.Trigger("Enter", arrest, body);	// once only
 		Near(new Vector3(20, 0, 30), guard.position);
 
-		// The ambush's music comes with the Managers prefab, so its trigger is set up once the level is in.
-		var ambush = World.Root("Ambush Trigger", typeof(BoxCollider), typeof(event1));
-		ambush.GetComponent<event1>().MusicControllerObject = GameObject.Find("Music Manager").transform;
-		ambush.GetComponent<event1>().objectsToActivate = Array.ConvertAll(enemies, e => e.transform);
-		ambush.active = true;
 		Host.Frame();
 		Assert.All(enemies, e => Assert.False(e.enabled));
 		Host.Trigger("Enter", ambush.GetComponent<BoxCollider>(), body);
@@ -367,7 +366,6 @@ public class StoryTests : HostTest
 		var player = Level(8, () => end = Ending());
 		var crystals = end.crystals.GetComponent<RotateCrystals>();
 		var mages = end.finalSceneMagesScript;
-		end.musicManagerScr = Music();	// the scene's music, which here comes with the Managers prefab
 		Music().playBackgroundMusic();
 		end.activate();	// as the dark mage's death does
 		Assert.False(Music().audio.isPlaying);
