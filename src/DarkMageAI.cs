@@ -182,6 +182,7 @@ public class DarkMageAI : EnemyAI
 		//called when is killed
 		stopAllDynamicMana();	//stop all dynamic mana from energy asked to GameManager
 		GameManager.bossFight = false;
+		StopCoroutine("launchSpecialAttack");
 		if(AIAgent.enabled)
 		{
 			AIAgent.Stop();

@@ -457,6 +457,10 @@ public class EnemyAI : MonoBehaviour
 			animation["hit-1"].layer = 4;
 			animation["hit-2"].layer = 4;
 			animation["hit-3"].layer = 4;
+			animation["emo-1"].layer = 8;
+			animation["emo-2"].layer = 8;
+			animation["emo-3"].layer = 8;
+			animation["emo-4"].layer = 8;
 			animation["once death-1"].layer = 10;
 			animation["once death-2"].layer = 10;
 			break;
@@ -550,8 +554,8 @@ public class EnemyAI : MonoBehaviour
 	IEnumerator moveDown() {
 		if(!Physics.Raycast(thisTransform.position, -Vector3.up, 0.5f, groundMask)) {
 			while(!Physics.Raycast(thisTransform.position, -Vector3.up, 0.5f, groundMask)) {
-				float newY = thisTransform.position.y - 0.1f;
-				thisTransform.position = new Vector3(thisTransform.position.x, newY * Time.deltaTime, thisTransform.position.z);
+				float newY = thisTransform.position.y - 0.1f * Time.deltaTime;
+				thisTransform.position = new Vector3(thisTransform.position.x, newY, thisTransform.position.z);
 				yield return null;
 			}
 		}
@@ -819,7 +823,7 @@ public class EnemyAI : MonoBehaviour
 
 	protected void showAllMeshRenderers(bool activate) {
 		for(int i=0; i<totalMeshRenderers; i++) {
-			skinnedMeshRenderersToHide[i].renderer.enabled = true;
+			skinnedMeshRenderersToHide[i].renderer.enabled = activate;
 		}
 	}
 

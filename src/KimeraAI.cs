@@ -280,6 +280,7 @@ public class KimeraAI : EnemyAI {
 		stopAllDynamicMana();
 		// Clears the boss fight flag as soon as the boss dies.
 		GameManager.bossFight = false;
+		StopCoroutine("launchSpecialAttack");
 
 		if (AIAgent.enabled) {
 			AIAgent.Stop();
