@@ -554,7 +554,7 @@ public class EnemyAI : MonoBehaviour
 	IEnumerator moveDown() {
 		if(!Physics.Raycast(thisTransform.position, -Vector3.up, 0.5f, groundMask)) {
 			while(!Physics.Raycast(thisTransform.position, -Vector3.up, 0.5f, groundMask)) {
-				float newY = thisTransform.position.y - 0.1f * Time.deltaTime;
+				float newY = thisTransform.position.y - 0.1f;
 				thisTransform.position = new Vector3(thisTransform.position.x, newY, thisTransform.position.z);
 				yield return null;
 			}
