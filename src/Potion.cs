@@ -31,7 +31,9 @@ public class Potion : MonoBehaviour {
 				AudioSource.PlayClipAtPoint(SFXClip, GameManager.playerTransform.position, 0.4f);
 			}
 			
-			glowParticles.gameObject.active = false;
+			if(glowParticles != null){
+				glowParticles.gameObject.active = false;
+			}
 			this.gameObject.active = false;
 		}
 	}

@@ -46,6 +46,8 @@ public class TalkingScript : MonoBehaviour {
 		leftJoystick.enabled = false;
 		rightJoystick.enabled = false;
 		UICamera.enabled = false;
+		// A close within the last half second must not take the camera from this panel.
+		StopCoroutine("dismissCamera");
 		overlayCamera.enabled = true;
 
 	    panelManager.BringIn("Panel Talking");

@@ -637,7 +637,8 @@ public class showStats : MonoBehaviour {
 		if (!GameManager.canOverlayWindow) return;
 		
 		arrowIcon.Hide(true);
-		StartCoroutine(disableUICamera());
+		StopCoroutine("disableOverlayCamera");
+		StartCoroutine("disableUICamera");
 		
 		openedDialog = true;
 		GameManager.canOverlayWindow = false;
@@ -662,10 +663,12 @@ public class showStats : MonoBehaviour {
 	/// </summary>
 	private void hidePanel() {
 		openedDialog = false;
+		// A panel shut within its first half second must not pause the game or turn the cameras off.
+		StopCoroutine("disableUICamera");
 		GameManager.unPauseGame(true);
 		mainCameraObj.active = true;
 		UICamera.active = true;
-		StartCoroutine(disableOverlayCamera());
+		StartCoroutine("disableOverlayCamera");
 		GameManager.canOverlayWindow = true;
 		playClickSound();
 		mPanel.Dismiss();

@@ -119,6 +119,17 @@ public class PlayerScreensTests : HostTest
 		Assert.False(GameManager.gamePaused);
 		Assert.NotNull(GameObject.Find("Main Camera"));
 		Assert.NotNull(GameObject.Find("UI Camera"));
+		Tap("showPanel");
+		Tap("hidePanel");	// shut at once: the game goes on
+		Host.Run(0.6f);
+		Assert.False(GameManager.gamePaused);
+		Assert.NotNull(GameObject.Find("Main Camera"));
+		Tap("showPanel");
+		Tap("hidePanel");
+		Tap("showPanel");	// open again at once: the overlay stays on
+		Host.Run(0.6f);
+		Assert.True(GameObject.Find("Overlay Camera").GetComponent<Camera>().enabled);
+		Tap("hidePanel");
 
 		// The Use button opens the door whose switch the player stands in.
 		BoxCollider trigger;
@@ -166,6 +177,12 @@ public class PlayerScreensTests : HostTest
 		Host.Trigger("Enter", potion.GetComponent<SphereCollider>(), body);
 		Assert.Equal(60f, GameManager.health);
 		Assert.False(potion.active);
+		var bare = World.Root("Mana Potion", typeof(SphereCollider), typeof(Potion)); // no glow
+		bare.GetComponent<Potion>().PotionType = Potion.typePotion.mana;
+		bare.active = true;
+		Host.Frame();
+		Host.Trigger("Enter", bare.GetComponent<SphereCollider>(), body);
+		Assert.False(bare.active);
 
 		var chest = World.Root("Chest", typeof(BoxCollider), typeof(Animation), typeof(Chest));
 		chest.animation.AddClip(new AnimationClip(), "ChestAnim");

@@ -260,6 +260,11 @@ public class StoryTests : HostTest
 		close.Tap();
 		Assert.False(Shown("Panel Talking"));
 		Assert.True(Cam("UI Camera").enabled && Find<GUITexture>("RightTouchPad").enabled && GameManager.canOverlayWindow);
+		Find<TalkingScript>("Talking Script").showPanel(0);	// the next talk within half a second keeps its camera
+		Host.Run(0.6f);
+		Assert.True(Cam("Overlay Camera").enabled);
+		close.Tap();
+		close.Tap();
 		Host.Run(0.6f);
 		Assert.False(Cam("Overlay Camera").enabled);
 	}
