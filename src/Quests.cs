@@ -104,13 +104,13 @@ public class Quests {
 		
 		if(_obj==null)return;
 		
-		if(currentItems<totalItems){
-			currentItems++;
-		}
-		
 		for(int i=0;i<totalItems; i++){
-			if(items[i].getObject()==_obj){
+			// Only a pending item of this quest counts, and only once.
+			if(items[i].getObject()==_obj && items[i].getState()==itemState.Pending){
 				items[i].setState(itemState.Collected);
+				if(currentItems<totalItems){
+					currentItems++;
+				}
 			}
 		}
 	}

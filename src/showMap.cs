@@ -41,6 +41,9 @@ public class showMap : MonoBehaviour {
 	}
 	
 	void Reset() {
+		// A zoom still running would step against the reset, so neither would end.
+		StopCoroutine("zoomInEffect");
+		StopCoroutine("zoomOutEffect");
 		StartCoroutine("resetEffect");
 		centerMap();
 	}
@@ -82,6 +85,7 @@ public class showMap : MonoBehaviour {
 		if (zoom >= maxZoomIn) {
 			playClickSFX();
 			newZoom = zoom;
+			StopCoroutine("resetEffect");
 			StartCoroutine("zoomInEffect");	
 		}
 		else {
@@ -96,6 +100,7 @@ public class showMap : MonoBehaviour {
 		if (zoom <= maxZoomOut) { 
 			playClickSFX();
 			newZoom = zoom;
+			StopCoroutine("resetEffect");
 			StartCoroutine("zoomOutEffect");
 		}
 		else {
@@ -158,6 +163,7 @@ public class showMap : MonoBehaviour {
 		if (GameManager.canOverlayWindow) {
 			// While the map is open, the UI camera is off and the overlay camera draws instead.
 			UICamera.active = false;	
+			StopCoroutine("disableOverlayCamera");
 			overlayCamera.enabled = true;
 			playerScript.hideVerticalJoystick();
 			GameManager.canOverlayWindow = false;
@@ -182,6 +188,8 @@ public class showMap : MonoBehaviour {
 	//called from UI
 	public void closeMap() {
 		
+		// A map shut within its first half second must not turn the cameras off afterwards.
+		StopCoroutine("effectMapIn");
 		HUDMinimapCamera.enabled = true;
 		mainCamera.enabled = true;
 		

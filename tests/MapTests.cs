@@ -78,6 +78,16 @@ public class MapTests : HostTest
 		Assert.True(GameManager.canOverlayWindow && Cam("Overlay Camera").enabled);
 		Host.Run(0.5f);
 		Assert.False(Cam("Overlay Camera").enabled);
+
+		Tap(map, "bringMap");
+		Tap(map, "closeMap");	// shut at once: the game's cameras stay on
+		Host.Run(0.6f);
+		Assert.True(Cam("Main Camera").enabled && Cam("new Minimap Camera").enabled);
+		Tap(map, "bringMap");
+		Tap(map, "closeMap");
+		Tap(map, "bringMap");	// open again at once: the overlay stays on
+		Host.Run(0.6f);
+		Assert.True(Cam("Overlay Camera").enabled);
 	}
 
 	[Fact]
@@ -100,6 +110,9 @@ public class MapTests : HostTest
 		Tap(map, "Reset");
 		Host.Run(2);
 		Assert.Equal(130f, mapCamera.orthographicSize);
+		Tap(map, "zoomIn");
+		Tap(map, "Reset");	// mid-zoom: the zoom stops, the reset ends
+		Host.Run(1);
 		map.maxZoomOut = 170;
 		for (int i = 0; i < 3; i++) { Tap(map, "zoomOut"); Host.Run(1); }
 		Assert.Equal(151f, mapCamera.orthographicSize); // 130 + 20 in steps of 1.5; 171 would pass 170
@@ -161,6 +174,8 @@ public class MapTests : HostTest
 		Assert.Same(items[0].transform, quest.getClosestItem(Vector3.zero));
 		quest.addItemCollected(items[0]);
 		quest.addItemCollected(null);
+		quest.addItemCollected(items[0]);	// twice, or a stranger: no count
+		quest.addItemCollected(new GameObject("Rock"));
 		Assert.Same(items[1].transform, quest.getClosestItem(Vector3.zero));
 		Assert.Same(items[2].transform, quest.getClosestItem(new Vector3(40, 0, 0)));
 		Assert.Equal(1, quest.getCurrentItemsCollected());
