@@ -239,7 +239,7 @@ public class CameraCollisions : MonoBehaviour {
 		height = 3f;
     	distance = 5f;
     	bumperDistanceCheck = 6f;
-    	bumperRayOffset = new Vector3( 0f , 4f , 0f );
+    	bumperRayOffset = new Vector3( 0f , 2f , 0f );
 		
 	}
 	

@@ -45,11 +45,9 @@ public class GPSMinimap : MonoBehaviour {
 
 	void LateUpdate () {
 		if (target != null) {
-			// newPos refreshes only when both x and z differ from it.
-			if (target.position.x != newPos.x) { // solo ejecuta cuando el objetivo cambia
-				if (target.position.z != newPos.z) {
-					setTarget (target); // reinicia
-				}
+			// newPos refreshes when x or z differs from it.
+			if (target.position.x != newPos.x || target.position.z != newPos.z) { // solo ejecuta cuando el objetivo cambia
+				setTarget (target); // reinicia
 			}
 		} else {
 			return;

@@ -877,12 +877,14 @@ public class PlayerMain : MonoBehaviour {
 	/// The level-up panel and its effect are removed after 4 s.
 	/// </summary>
 	private IEnumerator dismissLevelUpPanel() {
+		// The effect it was started for: a second level-up within the wait makes its own.
+		Transform levelUpEffect = trPrefabLevelUp;
 		yield return new WaitForSeconds(4.0f);
 		
 		panelLevelUp.Dismiss();
 		
-		if (trPrefabLevelUp != null) {
-			Destroy(trPrefabLevelUp.gameObject);
+		if (levelUpEffect != null) {
+			Destroy(levelUpEffect.gameObject);
 		}
 	}
 	
