@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Data;
+using System.Globalization;
 using Mono.Data.Sqlite;
 
 /// <summary>
@@ -247,11 +248,11 @@ public class dbAccess
 			"necromancydamage = '" +necromancydamage+"', "+
 			"holydamage = '" +holydamage+"', "+
 			"lightningdamage = '" +lightningdamage+"', "+
-			"holyprotection = '" +holyprotection+"', "+
-			"health = '" +health+"', "+
-			"mana = '" +mana+"', "+
-			"maxHealth = '"+maxHealth+"', "+
-			"maxMana = '"+maxMana+"', "+
+			"holyprotection = '" +holyprotection.ToString(CultureInfo.InvariantCulture)+"', "+
+			"health = '" +health.ToString(CultureInfo.InvariantCulture)+"', "+
+			"mana = '" +mana.ToString(CultureInfo.InvariantCulture)+"', "+
+			"maxHealth = '"+maxHealth.ToString(CultureInfo.InvariantCulture)+"', "+
+			"maxMana = '"+maxMana.ToString(CultureInfo.InvariantCulture)+"', "+
 			"playerlevel = '" + playerLevel + "', " +
 			"continues = '" + continues + "'";
 

@@ -363,6 +363,9 @@ public class MenuTests : HostTest
 		// As a portal leaves the controller: save level 4, then load it; the loader keeps the prefabs.
 		Host.Frame();
 		GameManager.experience = 300;
+		GameManager.health = 87.5f;
+		var culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");	// a comma decimal separator
 		var gc = Controller();
 		gc.setUpdateWhenLoading(true);
 		gc.setSceneToSave(4);
@@ -373,9 +376,10 @@ public class MenuTests : HostTest
 		gc.setDestroyObjects(false);
 		Application.LoadLevel(2);
 		RunUntilLevel(4);
+		Thread.CurrentThread.CurrentCulture = culture;
 		Assert.Equal("GothicCastle", Application.loadedLevelName);
 		Assert.Equal(new[] { "4", "0", "1" }, Rows("saves").Single().Skip(1).Take(3));
-		Assert.Equal("300", Rows("saves").Single()[5]);
+		Assert.Equal(new[] { "300", "87.5" }, Rows("saves").Single().Where((v, i) => i == 5 || i == 21));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(PlayerMain)));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(GameManager)));
 		Assert.Equal(new Vector3(10, 0, 20), GameManager.playerTransform.position);
