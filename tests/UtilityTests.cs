@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Pathfinding.Serialize;
 using Pathfinding.Util;
 using UnityEngine;
@@ -242,14 +244,17 @@ public class UtilityTests : HostTest
 	[Fact]
 	public void PathfindingHelpersExportMeshesStackPathsAndGiveEachObjectItsOwnGuid()
 	{
-		var quad = new Mesh { name = "Quad", vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 0, 1), new Vector3(0, 0, 1) },
+		var culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");	// a comma decimal separator
+		var quad = new Mesh { name = "Quad", vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 0, 1.5f), new Vector3(0, 0, 1) },
 			normals = Enumerable.Repeat(Vector3.up, 4).ToArray(), uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(1, 1), new Vector2(0, 1) },
 			triangles = new[] { 0, 1, 2, 0, 2, 3 } };
-		Assert.Equal("g Quad\nv 0 0 0\nv 1 0 0\nv 1 0 1\nv 0 0 1\n\nvn 0 1 0\nvn 0 1 0\nvn 0 1 0\nvn 0 1 0\n\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\n\n" +
+		Assert.Equal("g Quad\nv 0 0 0\nv 1 0 0\nv 1 0 1.5\nv 0 0 1\n\nvn 0 1 0\nvn 0 1 0\nvn 0 1 0\nvn 0 1 0\n\nvt 0 0\nvt 1 0\nvt 1 1\nvt 0 1\n\n" +
 			"f 1/1/1 2/2/2 3/3/3\nf 1/1/1 3/3/3 4/4/4\n", ObjExporter.MeshToString(quad));
 		string file = Path.Combine(dataPath, "navmesh.obj");
 		ObjExporter.MeshToFile(quad.vertices, new[] { 0, 1, 2 }, file);
-		Assert.Equal("v 0 0 0\nv 1 0 0\nv 1 0 1\nv 0 0 1\nf 1 2 3\n", File.ReadAllText(file));
+		Thread.CurrentThread.CurrentCulture = culture;
+		Assert.Equal("v 0 0 0\nv 1 0 0\nv 1 0 1.5\nv 0 0 1\nf 1 2 3\n", File.ReadAllText(file));
 
 		var stack = new LockFreeStack();
 		Pathfinding.Path first = new Pathfinding.Path(), second = new Pathfinding.Path();

@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System.IO;
 using System.Text;
+using System.Globalization;
 
 namespace Pathfinding.Serialize {
 	public class ObjExporter {
@@ -11,19 +12,19 @@ namespace Pathfinding.Serialize {
 			
 			sb.Append("g ").Append(m.name).Append("\n");
 			foreach(Vector3 v in m.vertices) {
-				sb.Append(string.Format("v {0} {1} {2}\n",v.x,v.y,v.z));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n",v.x,v.y,v.z));
 			}
 			sb.Append("\n");
 		
 			foreach(Vector3 v in m.normals) {
-				sb.Append(string.Format("vn {0} {1} {2}\n",v.x,v.y,v.z));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "vn {0} {1} {2}\n",v.x,v.y,v.z));
 			}
 			sb.Append("\n");
 		
 		
 			// uv entries are widened to Vector3 here; only x and y are written.
 			foreach(Vector3 v in m.uv) {
-				sb.Append(string.Format("vt {0} {1}\n",v.x,v.y));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n",v.x,v.y));
 			}
 			
 			for (int material=0; material < m.subMeshCount; material++) {
@@ -47,7 +48,7 @@ namespace Pathfinding.Serialize {
 			StringBuilder sb = new StringBuilder();
 			
 			foreach(Vector3 v in vertices) {
-				sb.Append(string.Format("v {0} {1} {2}\n",v.x,v.y,v.z));
+				sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n",v.x,v.y,v.z));
 			}
 			
 			for (int i=0;i<triangles.Length;i+=3) {
