@@ -306,6 +306,7 @@ public class PreLoad : MonoBehaviour {
 						totalSize += _fileSize;
 					}
 				}else{
+					if(firstToUpdate==-1)firstToUpdate = i;
 					totalSize += _fileSize;
 				}
 				
@@ -490,6 +491,7 @@ public class PreLoad : MonoBehaviour {
 		if(File.Exists(fileName)){
 			FileInfo fi = new FileInfo(fileName);
 			n = (int)fi.Length;
+			offset = 0;
 			query = "GET /"+gameVersion+"/"+uri+" HTTP/1.1\r\nHost: "+textureCompressionStr+"."+host+"\r\nUser-Agent: everland/"+gameBundleVersion+"\r\nRange: bytes="+n+"-\r\nConnection: close\r\n\r\n";
 		}else{
 			n = 0;
@@ -548,12 +550,15 @@ public class PreLoad : MonoBehaviour {
 		int statusCode = int.Parse(statusCodeMatcher.Match(headers).Value);
 		
 		if(statusCode==404){
+			client.Close();
 			setTopText(18, null);
 			return;
 		}else if(statusCode==408){
+			client.Close();
 			setTopText(20, null);
 			return;
 		}else if(statusCode>=500){
+			client.Close();
 			setTopText(19, null);
 			return;
 		}
@@ -617,6 +622,19 @@ public class PreLoad : MonoBehaviour {
 				setBottomText(3, percentageText);
 				
 				if(!dataDownloaded) dataDownloaded = true;
+			}else if(client.Poll(0, SelectMode.SelectRead) && client.Available==0){
+				//Connection closed before the whole file arrived, install resumes it
+				fileStream.Flush();
+				fileStream.Close();
+				
+				client.Close();
+				
+				this.enabled = false;
+				
+				setTopText(20, null);
+				
+				installButton.Hide(false);
+				pauseButton.Hide(true);
 			}
 		}else{
 			fileStream.Flush();

@@ -140,17 +140,37 @@ public class BootTests : HostTest, IClassFixture<ContentServerFixture>
 	}
 
 	[Fact]
-	public void AnUpdateFetchesAListedFileThatIsGoneFromDisk()
+	public void AnUpdateFetchesListedFilesThatAreGoneFromDiskOrHaveNoVersionEntry()
 	{
-		server.Serve("gone.obb", new byte[2000]);
-		server.Serve("VERSION.txt", System.Text.Encoding.ASCII.GetBytes("gone.obb:2000:10"));
-		SetPrefs(9, "gone.obb");
-		var boot = Start.BuildBootScene(new[] { "gone.obb" }, new[] { 2000 });
+		string[] files = { "kept.obb", "new.obb", "gone.obb" };
+		foreach (var f in files) server.Serve(f, new byte[2000]);
+		File.WriteAllBytes(Local("kept.obb"), new byte[2000]);
+		server.Serve("VERSION.txt", System.Text.Encoding.ASCII.GetBytes("kept.obb:2000:10#new.obb:2000:10#gone.obb:2000:10"));
+		SetPrefs(9, "kept.obb", "gone.obb");
+		var boot = Start.BuildBootScene(files, new[] { 2000, 2000, 2000 });
 		RunUntil(() => !boot.installButton.IsHidden() || Application.loadedLevel == 1);
 		Assert.Equal(0, Application.loadedLevel);
 		boot.installButton.Tap();
 		RunUntil(() => !boot.startButton.IsHidden());
-		Assert.Equal(2000, new FileInfo(Local("gone.obb")).Length);
+		Assert.Equal("4000 / 4000", boot.totalText.Text);
+		Assert.Equal(new[] { "GET /10/new.obb 200 OK", "GET /10/gone.obb 200 OK" }, server.Requests(files));
+	}
+
+	[Fact]
+	public void ADownloadTheServerCutsOffShowsAnErrorAndInstallResumesIt()
+	{
+		var content = Bytes(20000000, 2);
+		server.Serve("cut.obb", content);
+		var boot = Start.BuildBootScene(new[] { "cut.obb" }, new[] { content.Length });
+		boot.installButton.Tap();
+		server.Serve("cut.obb", new byte[0]);	// the server's copy ends early: it closes the connection
+		RunUntil(() => !boot.installButton.IsHidden());
+		Assert.Equal("en text 20", boot.topText.Text);
+		server.Serve("cut.obb", content);
+		boot.installButton.Tap();
+		RunUntil(() => !boot.startButton.IsHidden());
+		Assert.True(File.ReadAllBytes(Local("cut.obb")).SequenceEqual(content));
+		Assert.Equal(new[] { "GET /10/cut.obb 200 OK", "GET /10/cut.obb 206 Partial Content" }, server.Requests("cut.obb"));
 	}
 
 	[Fact]
