@@ -146,8 +146,7 @@ public class loadLevel: MonoBehaviour{
 				}
 				if(assetLevel.error!=null){
 					Debug.Log(assetLevel.error);
-				}	
-				if(thisLevelWasLoaded!=levelToLoad){
+				}else if(thisLevelWasLoaded!=levelToLoad){
 					assetLevel.assetBundle.LoadAll();
 					thisLevelWasLoaded=levelToLoad;
 				}
@@ -161,8 +160,7 @@ public class loadLevel: MonoBehaviour{
 				}
 				if(assetLevel.error!=null){
 					Debug.Log(assetLevel.error);
-				}	
-				if(thisLevelWasLoaded!=levelToLoad){
+				}else if(thisLevelWasLoaded!=levelToLoad){
 					assetLevel.assetBundle.LoadAll();
 					thisLevelWasLoaded=levelToLoad; 
 				}
