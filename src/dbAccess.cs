@@ -135,8 +135,12 @@ public class dbAccess
 	/// </returns>
 	public IDataReader execQuery(String query)
 	{
-		// Each call replaces dbCommand and dbReader, so closeDatabase only closes the most recent
-		// pair.
+		// Each call closes the previous dbReader and dbCommand before replacing them, so
+		// closeDatabase only has the most recent pair left to close.
+		if (dbReader != null)
+			dbReader.Close();
+		if (dbCommand != null)
+			dbCommand.Dispose();
 		dbCommand = dbConn.CreateCommand();
 		dbCommand.CommandText = query;
 		dbReader = dbCommand.ExecuteReader();	
