@@ -91,7 +91,8 @@ public class FieldForce : MonoBehaviour {
 	}
 
 	void OnTriggerEnter (Collider coli) {
-		
+		// Disabling the component does not stop trigger messages; a destroyed barrier takes no more hits.
+		if (isDestroyed) return;
 		// A hit counts only when imAttacking returns the same layer number it was given.
 		if ((coli.gameObject.layer == 21) && (playerScript.imAttacking (21) == 21)) {
 			reduceLife (playerScript.getWeaponDamage ());

@@ -240,7 +240,8 @@ public class DoorTests : HostTest
 		for (int i = 0; i < 10; i++) Host.Trigger("Enter", Box(wall), fireball);
 		Assert.True(field.isDestroyed);
 		Assert.False(barrier.active);
-		Assert.NotNull(GameObject.Find("Field Smoke(Clone)"));
+		Host.Trigger("Enter", Box(wall), fireball);
+		Assert.Single(Array.FindAll(UnityEngine.Object.FindObjectsOfType(typeof(GameObject)), o => o.name == "Field Smoke(Clone)"));
 		Host.Run(12f);
 		Assert.Equal(2, Enemies());
 		Host.Trigger("Enter", trigger, Body());
