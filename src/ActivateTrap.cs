@@ -69,6 +69,7 @@ public class ActivateTrap:MonoBehaviour {
 		}
 		
 		StopAllCoroutines();
+		CancelInvoke("Run");
 	}
 	
 	void OnCollisionExit () {
@@ -107,6 +108,7 @@ public class ActivateTrap:MonoBehaviour {
 		}
 		
 		StopAllCoroutines();
+		CancelInvoke("Run");
 	}
 	
 	void Run () {

@@ -34,7 +34,10 @@ public class ParticleBlast : MonoBehaviour
 	private void Awake()
 	{
 		if (_target) _targets.Add(_target);
-		if (audio) _maxVolume = audio.volume;
+		if (audio) {
+			_maxVolume = audio.volume;
+			audio.volume = 0f;
+		}
 		_maxEnergy = new float[_emitters.Length];
 		_maxIntensity = new float[_lights.Length];
 		for (int i = 0; i < _emitters.Length; i++) {
@@ -52,13 +55,13 @@ public class ParticleBlast : MonoBehaviour
 		// Destroyed objects compare equal to null, so a target destroyed inside the trigger counts
 		// as gone.
 		_targets.RemoveAll(g => g == null);
-		if (_target == null && _targets.Count > 0) {
+		if (!_active && _targets.Count > 0) {
 			_target = _targets[0];
 			_active = true;
 			OnActivate();
 		}
 		// Fades out only when no targets remain.
-		if (_target != null && _targets.Count < 1) {
+		if (_targets.Count < 1) {
 			_target = null;
 			if (_active) {
 				_active = false;

@@ -15,6 +15,7 @@ public class ParticleTrap:MonoBehaviour {
 	float _duration = 5;
 	[SerializeField]
 	bool _useTrigger = true;
+	int _inside;
 	
 	void Start () {
 		if (_time > 0) {
@@ -33,7 +34,7 @@ public class ParticleTrap:MonoBehaviour {
 			return;
 		}
 
-		if (_useTrigger) {
+		if (_useTrigger && _inside++ == 0) {
 			InvokeRepeating("Run", _delay, (_period + _duration));
 		}
 	}
@@ -43,8 +44,9 @@ public class ParticleTrap:MonoBehaviour {
 			return;
 		}
 		
-		if (_useTrigger) {
-			// Cancels every pending Run. A burst already running still finishes its duration.
+		if (_useTrigger && --_inside == 0) {
+			// The last one out cancels every pending Run. A burst already running still finishes its
+			// duration.
 			CancelInvoke();
 		}
 	}

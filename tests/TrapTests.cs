@@ -171,7 +171,7 @@ public class TrapTests : HostTest
 		Assert.Equal(2f, emitter.maxEnergy, 3);
 		Assert.Equal(3f, light.intensity, 3);
 		Assert.True(sound.isPlaying);
-		Assert.Equal(1f, sound.volume, 3);
+		Assert.Equal(0.96f, sound.volume, 3); // faded in from 0; no step at the fade's last frame
 		GameManager.playerTransform.position = new Vector3(0, 0, 2);
 		flame.SendMessage("OnParticleCollision", GameManager.playerTransform.gameObject);
 		Assert.Equal(100f - 3.5f, GameManager.health, 3);
@@ -256,6 +256,47 @@ public class TrapTests : HostTest
 		Host.Collide("Exit", trap.GetComponent<BoxCollider>(), rock);
 		Host.Run(0.3f);
 		Assert.InRange(anim["swing"].time, at + 0.2f, at + 0.4f);
+
+		// A delayed start is dropped by a deactivation, and by a bump: no second run pauses the clip at 0.8.
+		var slow = Blade("Slow Blade");
+		World.Set(World.Set(World.Set(slow.GetComponent<ActivateTrap>(), "_delay", 1.5f), "_period", 0.5f), "_pauseTimes", new[] { 0.5f });
+		Host.Frame();
+		slow.BroadcastMessage("OnActivate");
+		Host.Run(1);
+		slow.BroadcastMessage("OnDeactivate");
+		Host.Run(1);
+		Assert.Equal(0f, slow.animation["swing"].time);
+		slow.BroadcastMessage("OnActivate");
+		Host.Run(0.2f);
+		Host.Collide("Enter", slow.GetComponent<BoxCollider>(), rock);
+		Host.Collide("Exit", slow.GetComponent<BoxCollider>(), rock);
+		Host.Run(1.8f);
+		Assert.InRange(slow.animation["swing"].time, 1.2f, 1.4f);
+	}
+
+	[Fact]
+	public void ParticleBlastBurnsForItsSetTargetAndFadesOnceItsTargetsAreGone()
+	{
+		var torch = World.Root("Torch", typeof(BoxCollider), typeof(Light), typeof(ParticleBlast));
+		var light = torch.GetComponent<Light>();
+		light.intensity = 2;
+		var brazier = new GameObject("Brazier");
+		var blast = torch.GetComponent<ParticleBlast>();
+		World.Set(World.Set(blast, "_activateTime", 0.5f), "_deactivateTime", 0.5f);
+		World.Set(World.Set(blast, "_lights", new[] { light }), "_target", brazier);
+		World.Set(blast, "_attackLayer", (LayerMask)(1 << 14));
+		torch.active = true;
+		Host.Run(1);
+		Assert.Equal(2f, light.intensity, 3);
+		UnityEngine.Object.Destroy(brazier);
+		Host.Run(1);
+		Assert.Equal(0f, light.intensity);
+		var skeleton = Other("Skeleton", 14);
+		Host.Trigger("Enter", torch.GetComponent<BoxCollider>(), skeleton);
+		Host.Run(1);
+		UnityEngine.Object.Destroy(skeleton.gameObject);
+		Host.Run(1);
+		Assert.Equal(0f, light.intensity);
 	}
 
 	[Fact]
