@@ -29,6 +29,7 @@ public class LeverSwitch : MonoBehaviour
 	AudioConfig _audio = new AudioConfig();
 	[SerializeField]
 	AnimationConfig _animation = new AnimationConfig();
+	bool _inside;
 
 	private void Start()
 	{
@@ -62,8 +63,20 @@ public class LeverSwitch : MonoBehaviour
 	private void OnTriggerStay(Collider other)
 	{
 		if ((1 << other.gameObject.layer & _triggerLayer.value) == 0) return;
-		// Toggles once per "Interact" release while a collider on _triggerLayer is inside.
-		if (Input.GetButtonUp("Interact")) {
+		_inside = true;
+	}
+
+	private void OnTriggerExit(Collider other)
+	{
+		if ((1 << other.gameObject.layer & _triggerLayer.value) == 0) return;
+		_inside = false;
+	}
+
+	private void Update()
+	{
+		// Toggles once per "Interact" release while a collider on _triggerLayer is inside. Read once a
+		// frame: a physics step may come several times a frame, or not at all.
+		if (_inside && Input.GetButtonUp("Interact")) {
 			if (!_triggered) OnActivate();
 			else OnDeactivate();
 		}

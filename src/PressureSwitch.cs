@@ -45,7 +45,7 @@ public class PressureSwitch : MonoBehaviour
 	private void OnTriggerEnter()
 	{
 		if (!_triggered) {
-			_animation.source.CrossFade(_animation.on.name);
+			if (_animation.source && _animation.on) _animation.source.CrossFade(_animation.on.name);
 			foreach (GameObject go in _follow) {
 				// Without DontRequireReceiver, Unity logs an error if a linked hierarchy has no
 				// OnActivate receiver.
@@ -79,7 +79,7 @@ public class PressureSwitch : MonoBehaviour
 	private IEnumerator OnTrigger()
 	{
 		yield return new WaitForSeconds(_timeout);
-		_animation.source.CrossFade(_animation.off.name);
+		if (_animation.source && _animation.off) _animation.source.CrossFade(_animation.off.name);
 		foreach (GameObject go in _follow) {
 			go.BroadcastMessage("OnDeactivate");
 		}

@@ -352,16 +352,19 @@ public class TrapTests : HostTest
 		Assert.False(Running(blade));
 		Assert.True(Running(fan));
 
+		var box = lever.GetComponent<BoxCollider>();
 		Host.SetButton("Interact", true);
-		Host.Trigger("Stay", lever.GetComponent<BoxCollider>(), Body());
+		Host.Trigger("Stay", box, Body());
 		Host.Frame();
+		Host.Trigger("Exit", box, Body());
 		Host.SetButton("Interact", false);
-		Host.Trigger("Stay", lever.GetComponent<BoxCollider>(), Other("Skeleton", 14));
+		Host.Trigger("Stay", box, Other("Skeleton", 14));
 		Assert.False(Running(blade));
+		Host.Trigger("Stay", box, Body());
 		Host.SetButton("Interact", true);
 		Host.Frame();
 		Host.SetButton("Interact", false);
-		Host.Trigger("Stay", lever.GetComponent<BoxCollider>(), Body());
+		Host.Frame(); // released in a frame with no physics step
 		Assert.True(handle.animation.IsPlaying("Switch on"));
 		Assert.True(handle.GetComponent<AudioSource>().isPlaying);
 		Assert.True(Running(blade));
@@ -371,6 +374,13 @@ public class TrapTests : HostTest
 		Assert.True(handle.animation.IsPlaying("Switch off"));
 		Assert.False(Running(blade));
 		Assert.True(Running(fan));
+		Host.SetButton("Interact", true);
+		Host.Frame();
+		Host.SetButton("Interact", false);
+		Host.Trigger("Stay", box, Body()); // two physics steps in the release's frame
+		Host.Trigger("Stay", box, Body());
+		Host.Frame();
+		Assert.True(handle.animation.IsPlaying("Switch on"));
 	}
 
 	[Fact]
@@ -392,6 +402,16 @@ public class TrapTests : HostTest
 		Assert.True(Running(blade));
 		Host.Run(0.8f);
 		Assert.True(handle.animation.IsPlaying("Switch off"));
+		Assert.False(Running(blade));
+
+		// A plate with no Animation still switches its traps.
+		var bare = World.Root("Bare Plate", typeof(BoxCollider), typeof(PressureSwitch));
+		World.Set(bare.GetComponent<PressureSwitch>(), "_follow", new[] { blade });
+		bare.active = true;
+		Host.Trigger("Enter", bare.GetComponent<BoxCollider>(), Body());
+		Assert.True(Running(blade));
+		Host.Trigger("Exit", bare.GetComponent<BoxCollider>(), Body());
+		Host.Run(10f);
 		Assert.False(Running(blade));
 	}
 }
