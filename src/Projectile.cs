@@ -33,7 +33,7 @@ public class Projectile : MonoBehaviour
 			if (useWorldSpace) {
 				rigidbody.AddTorque(Physics.gravity.magnitude * transform.right, ForceMode.Acceleration);
 			} else {
-				rigidbody.AddRelativeTorque(Physics.gravity.magnitude * transform.right, ForceMode.Acceleration);
+				rigidbody.AddRelativeTorque(Physics.gravity.magnitude * Vector3.right, ForceMode.Acceleration);
 			}
 		}
 		if (energy > 0.0f) {
@@ -74,8 +74,7 @@ public class Projectile : MonoBehaviour
 			// destroys it.
 			energy = 0.3f;
 			StartCoroutine(SelfDestruct());
-		}
-		if (destroyOnCollision) {
+		} else if (destroyOnCollision) {
 			OnExplode();
 		}
 	}

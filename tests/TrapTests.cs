@@ -316,6 +316,28 @@ public class TrapTests : HostTest
 		Assert.Equal(100f - 12f, GameManager.health, 3);
 		Assert.False(arrow);
 		Assert.NotNull(GameObject.Find("Arrow Explosion(Clone)"));
+
+		// A rebounding bolt: one explosion head-on; a glancing hit bounces it and it goes off 0.3 s later.
+		var boom = World.Prefab("Bolt Explosion").gameObject;
+		int Blasts() => Array.FindAll(UnityEngine.Object.FindObjectsOfType(typeof(GameObject)), o => o.name == "Bolt Explosion(Clone)").Length;
+		GameObject Bolt(Vector3 wall)
+		{
+			var b = World.Root("Bolt", typeof(Rigidbody), typeof(BoxCollider), typeof(Projectile));
+			b.GetComponent<Projectile>().rebound = true;
+			b.GetComponent<Projectile>().explosion = boom;
+			b.active = true;
+			Host.Frame();
+			Host.Collide("Enter", b.GetComponent<BoxCollider>(), Other("Wall", 0, wall));
+			Host.Frame();
+			return b;
+		}
+		Assert.False(Bolt(new Vector3(0, 0, 2)));
+		Assert.Equal(1, Blasts());
+		var glancing = Bolt(new Vector3(2, 0, 0));
+		Assert.True(glancing);
+		Host.Run(0.35f);
+		Assert.False(glancing);
+		Assert.Equal(2, Blasts());
 	}
 
 	[Fact]
