@@ -56,7 +56,7 @@ public class Quests {
 	}
 	
 	public Transform getClosestItem(Vector3 playerPosition){
-		int arr = 0;
+		int closestIndex = 0;
 		float dist = Mathf.Infinity;
 		float distTemp;
 		for(int i=0; i < totalItems; i++){
@@ -64,11 +64,11 @@ public class Quests {
 				distTemp = (items[i].getPosition()-playerPosition).sqrMagnitude;
 				if(distTemp <= dist){
 					dist = distTemp;
-					arr = i;
+					closestIndex = i;
 				}
 			}
 		}
-		return items[arr].getTransform();
+		return items[closestIndex].getTransform();
 	}
 	
 	public void setItem (int item, GameObject _obj, Transform _transform) {
