@@ -394,9 +394,9 @@ public class PlayerMain : MonoBehaviour {
 	/// </summary>
 	public void moveToCheckpointSaved() {
 		
-		GameObject tempObject = GameObject.Find("Checkpoints");
-		if (tempObject != null) {
-			Transform checkpointsTransform = tempObject.GetComponent<Transform>();
+		GameObject checkpointsObject = GameObject.Find("Checkpoints");
+		if (checkpointsObject != null) {
+			Transform checkpointsTransform = checkpointsObject.GetComponent<Transform>();
 			if (checkpointsTransform != null) {
 				foreach (Transform childTransform in checkpointsTransform) {
     				Checkpoint checkpointScript = childTransform.GetComponent<Checkpoint>();
@@ -539,9 +539,9 @@ public class PlayerMain : MonoBehaviour {
 		// Highest valid index for the hit sound cycle in getHit.
 		totalSFXGetHit = SFXGetHit.Length - 1;
 		
-		GameObject tempObject = GameObject.FindGameObjectWithTag("GameController");
-		if (tempObject != null) {
-			gameController = tempObject.GetComponent<WhenLevelLoads>();
+		GameObject gameControllerObject = GameObject.FindGameObjectWithTag("GameController");
+		if (gameControllerObject != null) {
+			gameController = gameControllerObject.GetComponent<WhenLevelLoads>();
 		}
 		
 		howManyExperienceLevels = experienceLevels.Length;
@@ -735,9 +735,9 @@ public class PlayerMain : MonoBehaviour {
 	
 	
 	private void fixPlayerLevelHUDPosition() {
-		Vector3 temp = levelHUDTransform.localPosition;
-		temp.x = -0.01f;
-		levelHUDTransform.localPosition = temp;
+		Vector3 hudPosition = levelHUDTransform.localPosition;
+		hudPosition.x = -0.01f;
+		levelHUDTransform.localPosition = hudPosition;
 	}
 	
 	
@@ -810,14 +810,14 @@ public class PlayerMain : MonoBehaviour {
 		
 		// experienceLevels is indexed from zero by level - 1 and holds cumulative totals. At level
 		// 1 the threshold is experienceLevels[0].
-		int tempLevel = GameManager.playerLevel - 1;
-		int tempExperience = GameManager.experience + howMuch;
+		int levelIndex = GameManager.playerLevel - 1;
+		int newExperience = GameManager.experience + howMuch;
 		
 		
 		// Past the end of the table no level-up is checked, but experience still accumulates
 		// below.
-		if (tempLevel < howManyExperienceLevels) {
-			if (tempExperience >= experienceLevels[tempLevel]) {
+		if (levelIndex < howManyExperienceLevels) {
+			if (newExperience >= experienceLevels[levelIndex]) {
 				// Fix level HUD position
 				if (GameManager.playerLevel == 9) {
 					fixPlayerLevelHUDPosition();
@@ -1107,14 +1107,14 @@ public class PlayerMain : MonoBehaviour {
 		PoolManager.Pools["Effects"].Spawn(gameManagerScript.getRandomHit(), position, rotation);
 		
 		
-		float laTime = Time.time;
+		float currentTime = Time.time;
 		
 		// lastTimeReceivedDamage holds the earliest time damage may land again. With
 		// canReceiveDamageAfter = 0.5, a hit at t = 10.0 blocks further damage until after t =
 		// 10.5.
-		if (laTime > lastTimeReceivedDamage) {
+		if (currentTime > lastTimeReceivedDamage) {
 			
-			lastTimeReceivedDamage = laTime + canReceiveDamageAfter;
+			lastTimeReceivedDamage = currentTime + canReceiveDamageAfter;
 			
 			// Blocking subtracts the larger flat reduction. With defense 12, a 10-point hit
 			// becomes 10 - 8 = 2 while blocking, or 10 - 1.3 = 8.7 otherwise.
@@ -1139,12 +1139,12 @@ public class PlayerMain : MonoBehaviour {
 	/// </summary>
 	public void showHitPoints(bool enemyKilled) {
 		
-		float laTime = Time.time;
+		float currentTime = Time.time;
 		StopCoroutine("delayDismissHitPoints");
 		
 		// currentHitPoints is 0 only after delayDismissHitPoints runs, three seconds after the
 		// last hit. A hit after that counts as the first of a new combo.
-		if (laTime - lastHit <= 1.5f || currentHitPoints == 0) {
+		if (currentTime - lastHit <= 1.5f || currentHitPoints == 0) {
 			lastHit = Time.time;
 			
 			currentHitPoints++;
@@ -1881,8 +1881,8 @@ public class PlayerMain : MonoBehaviour {
 						if (touchPosition.x < halfScreen) {
 							
 							RaycastHit hit;
-							Vector3 v3 = new Vector3(touchPosition.x, touchPosition.y, 0);
-							Ray ray = cameraUI.ScreenPointToRay(v3);
+							Vector3 screenPoint = new Vector3(touchPosition.x, touchPosition.y, 0);
+							Ray ray = cameraUI.ScreenPointToRay(screenPoint);
 							
 							if (!Physics.Raycast(ray, out hit, 5, HUDMask)) {
 								// Only one finger drives the joystick. Further left touches are
@@ -1923,9 +1923,9 @@ public class PlayerMain : MonoBehaviour {
 							// only look around when the touch doesn't overlap any GUI icon
 							if (playerState != state.strafeToLeft && playerState != state.strafeToRight && playerState != state.walkingBack) {
 								
-								Vector3 v3 = new Vector3(touchPosition.x, touchPosition.y, 0);
+								Vector3 screenPoint = new Vector3(touchPosition.x, touchPosition.y, 0);
 							
-								Ray ray = cameraUI.ScreenPointToRay(v3);
+								Ray ray = cameraUI.ScreenPointToRay(screenPoint);
 								
 								RaycastHit hit;
 
@@ -1972,11 +1972,11 @@ public class PlayerMain : MonoBehaviour {
 			if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.RightArrow)) {
 				// Desktop arrow turning is 1.5 * rotateSpeed degrees per second and takes priority
 				// over touch steering. targetRotation follows so no slerp fights it.
-				float temp_scroll = 1.5f;
+				float turnRate = 1.5f;
 				if (Input.GetKey(KeyCode.LeftArrow)) {
-					temp_scroll *= -1;
+					turnRate *= -1;
 				}
-				thisTransform.Rotate(0, temp_scroll * GameManager.rotateSpeed * Time.deltaTime, 0);
+				thisTransform.Rotate(0, turnRate * GameManager.rotateSpeed * Time.deltaTime, 0);
 				minimapIconScript.rotateIcon();
 				targetRotation = thisTransform.rotation;
 			} else 	if (touchMovement) {
