@@ -245,9 +245,9 @@ public class showStats : MonoBehaviour {
 		}
 
 		// show new spell icon
-		Material m = spellManagerScript.getIconForLevel(mSchool, level);
-		if (m != null) {
-			helpIcon.SetMaterial(m);
+		Material spellIcon = spellManagerScript.getIconForLevel(mSchool, level);
+		if (spellIcon != null) {
+			helpIcon.SetMaterial(spellIcon);
 			helpIcon.Hide(false);
 			
 			helpIconText.Text = spellManagerScript.getTextForLevel(mSchool, level);
