@@ -2144,9 +2144,9 @@ public class PlayerMain : MonoBehaviour {
 						
 						minimapCameraScript.MoveMinimap();
 					} else {
-						Vector3 tempVector = Vector3.zero;
-						tempVector.y -= playerGravity * Time.deltaTime;
-						controller.Move(tempVector * Time.deltaTime);
+						Vector3 gravityMove = Vector3.zero;
+						gravityMove.y -= playerGravity * Time.deltaTime;
+						controller.Move(gravityMove * Time.deltaTime);
 					}
 				} else if (playerState == state.running) {
 					
@@ -2160,22 +2160,22 @@ public class PlayerMain : MonoBehaviour {
 						}
 						controller.Move(runDirection * vertical * Time.deltaTime);
 					} else {
-						Vector3 tempVector = Vector3.zero;
-						tempVector.y -= playerGravity * Time.deltaTime;
-						controller.Move(tempVector * Time.deltaTime);
+						Vector3 gravityMove = Vector3.zero;
+						gravityMove.y -= playerGravity * Time.deltaTime;
+						controller.Move(gravityMove * Time.deltaTime);
 					}
 					
 					minimapCameraScript.MoveMinimap();
 				} else if (playerState == state.idle) {
-					Vector3 tempVector = Vector3.zero;
-					tempVector.y -= playerGravity * Time.deltaTime;
-					controller.Move(tempVector * Time.deltaTime);
+					Vector3 gravityMove = Vector3.zero;
+					gravityMove.y -= playerGravity * Time.deltaTime;
+					controller.Move(gravityMove * Time.deltaTime);
 				}
 			}
 		} else {
-			Vector3 tempVector = Vector3.zero;
-			tempVector.y -= playerGravity * Time.deltaTime;
-			controller.Move(tempVector * Time.deltaTime);
+			Vector3 gravityMove = Vector3.zero;
+			gravityMove.y -= playerGravity * Time.deltaTime;
+			controller.Move(gravityMove * Time.deltaTime);
 		}
 		
 	}
@@ -3092,9 +3092,9 @@ public class PlayerMain : MonoBehaviour {
 					controller.Move(moveDirectionRight * Time.deltaTime);
 					minimapCameraScript.MoveMinimap();
 				} else {
-					Vector3 tempVector = Vector3.zero;
-					tempVector.y -= playerGravityStrafe * Time.deltaTime;
-					controller.Move(tempVector * Time.deltaTime);
+					Vector3 gravityMove = Vector3.zero;
+					gravityMove.y -= playerGravityStrafe * Time.deltaTime;
+					controller.Move(gravityMove * Time.deltaTime);
 				}
 				
 			} else if (leftFingerId != -1 && moveJoystick.position.x < -0.75f && moveJoystick.position.y > -0.75f && moveJoystick.position.y < 0.75f) {
@@ -3124,9 +3124,9 @@ public class PlayerMain : MonoBehaviour {
 					controller.Move(moveDirectionLeft * Time.deltaTime);
 					minimapCameraScript.MoveMinimap();
 				} else {
-					Vector3 tempVector = Vector3.zero;
-					tempVector.y -= playerGravityStrafe * Time.deltaTime;
-					controller.Move(tempVector * Time.deltaTime);
+					Vector3 gravityMove = Vector3.zero;
+					gravityMove.y -= playerGravityStrafe * Time.deltaTime;
+					controller.Move(gravityMove * Time.deltaTime);
 				}
 				
 			} else if ((leftFingerId != -1 && moveJoystick.position.y <= -0.75f) || Input.GetKey(KeyCode.DownArrow)) {
@@ -3169,9 +3169,9 @@ public class PlayerMain : MonoBehaviour {
 					controller.Move(moveDirectionBack * Time.deltaTime);
 					minimapCameraScript.MoveMinimap();
 				}	else { 
-					Vector3 tempVector = Vector3.zero;
-					tempVector.y -= playerGravityStrafe * Time.deltaTime;
-					controller.Move(tempVector * Time.deltaTime);
+					Vector3 gravityMove = Vector3.zero;
+					gravityMove.y -= playerGravityStrafe * Time.deltaTime;
+					controller.Move(gravityMove * Time.deltaTime);
 				}
 			} else {
 				stateWanted = state.idle;
