@@ -81,8 +81,8 @@ public class SpellManager : MonoBehaviour {
 			return spellName;
 		}
 
-		public void setMagicSchool (GameManager.magicSchool newName) {
-			magicSchool = newName;
+		public void setMagicSchool (GameManager.magicSchool newSchool) {
+			magicSchool = newSchool;
 		}
 
 		public GameManager.magicSchool getMagicSchool () {
@@ -509,11 +509,11 @@ public class SpellManager : MonoBehaviour {
 	/// Piromancy.
 	/// </summary>
 	public GameManager.magicSchool getSpellSchool (string value) {
-		Spells tempSpell = fromStringToEnum(value);
+		Spells spell = fromStringToEnum(value);
 		GameManager.magicSchool returnSchool = GameManager.magicSchool.Piromancy;
 
 		for (int i = 0; i < totalSpells; i ++) {
-			if (mySpells[i].getName() == tempSpell) {
+			if (mySpells[i].getName() == spell) {
 				returnSchool = mySpells[i].getMagicSchool();
 				break;
 			}
