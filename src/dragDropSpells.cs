@@ -50,10 +50,10 @@ public class dragDropSpells : MonoBehaviour
 				clone.transform.name = parms.dragObj.name;
 				Destroy(parms.dragObj.gameObject);
 				
-				UIButton it = clone.GetComponent<UIButton>();
-				it.Hide(false);
+				UIButton button = clone.GetComponent<UIButton>();
+				button.Hide(false);
 				// The copy needs its handlers registered again.
-				showBookScript.addNewDelegate( it );
+				showBookScript.addNewDelegate( button );
 				break;
 
 			case EZDragDropEvent.Dragged:       
