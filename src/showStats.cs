@@ -628,8 +628,7 @@ public class showStats : MonoBehaviour {
 	private void updateExperienceBar() {
 		// Fraction of the way through the current level: 150 experience between levels at 100 and
 		// 200 gives 0.5. Equal level thresholds would divide by zero.
-		float tmpValue = (float)(GameManager.experience - playerScript.getPlayerExperienceCurrentLevel())/(playerScript.getPlayerExperienceNextLevel() - playerScript.getPlayerExperienceCurrentLevel());
-		experienceProgressbar.Value = tmpValue;
+		experienceProgressbar.Value = (float)(GameManager.experience - playerScript.getPlayerExperienceCurrentLevel())/(playerScript.getPlayerExperienceNextLevel() - playerScript.getPlayerExperienceCurrentLevel());
 	}
 
 	private void showPanel() {
