@@ -48,7 +48,7 @@ public class PreLoad : MonoBehaviour {
 	
 	//HTTP connection data
 	private int contentLength = 0;
-	private int n = 0;
+	private int received = 0;
 	private int read = 0;
 	private int offset = 0;
 	private NetworkStream networkStream;
@@ -156,7 +156,7 @@ public class PreLoad : MonoBehaviour {
 						totalDownloads++;
 					}else{
 						progressBar.Value = (float)_size/(float)assetSize[i];
-						n = _size;
+						received = _size;
 						break;
 					}
 				}else{
@@ -175,7 +175,7 @@ public class PreLoad : MonoBehaviour {
 						totalDownloads++;
 					}else{
 						progressBar.Value = (float)_size/(float)assetSize[i];
-						n = _size;
+						received = _size;
 						break;
 					}
 				}else{
@@ -293,7 +293,7 @@ public class PreLoad : MonoBehaviour {
 						int thisFileSize = (int)currentFileSize.Length;
 						if(thisFileSize!=_fileSize){
 							progressBar.Value = (float)thisFileSize/(float)_fileSize;
-							n = thisFileSize;
+							received = thisFileSize;
 							currentTotalSize += thisFileSize;
 							
 							if(firstToUpdate==-1)firstToUpdate = i;
@@ -490,11 +490,11 @@ public class PreLoad : MonoBehaviour {
 		
 		if(File.Exists(fileName)){
 			FileInfo fi = new FileInfo(fileName);
-			n = (int)fi.Length;
+			received = (int)fi.Length;
 			offset = 0;
-			query = "GET /"+gameVersion+"/"+uri+" HTTP/1.1\r\nHost: "+textureCompressionStr+"."+host+"\r\nUser-Agent: everland/"+gameBundleVersion+"\r\nRange: bytes="+n+"-\r\nConnection: close\r\n\r\n";
+			query = "GET /"+gameVersion+"/"+uri+" HTTP/1.1\r\nHost: "+textureCompressionStr+"."+host+"\r\nUser-Agent: everland/"+gameBundleVersion+"\r\nRange: bytes="+received+"-\r\nConnection: close\r\n\r\n";
 		}else{
-			n = 0;
+			received = 0;
 			offset = 0;
 			query = "GET /"+gameVersion+"/"+uri+" HTTP/1.1\r\nHost: "+textureCompressionStr+"."+host+"\r\nUser-Agent: everland/"+gameBundleVersion+"\r\nConnection: close\r\n\r\n";
 		}
@@ -566,10 +566,10 @@ public class PreLoad : MonoBehaviour {
 		fileStream = new FileStream(fileName, FileMode.OpenOrCreate);
 
 		// Write part of the file that has been received
-		if(n>0){
+		if(received>0){
 			fileStream.Seek(0, SeekOrigin.End);
-			offset = n;
-			n = 0;
+			offset = received;
+			received = 0;
 		}
 		
 		preparePauseButtons();
@@ -590,11 +590,11 @@ public class PreLoad : MonoBehaviour {
 		//Check if downloaded
 		byte [] data = new byte[bufferLength];
 		
-		if(n<contentLength){
+		if(received<contentLength){
 			if(networkStream.DataAvailable){
 				read = networkStream.Read(data, 0, bufferLength);
 				
-				n+=read;
+				received+=read;
 				fileStream.Write(data, 0, read);
 				
 				int currentFileSize = 0;
@@ -605,11 +605,11 @@ public class PreLoad : MonoBehaviour {
 					currentFileSize = assetSize[currentDownload];
 				}
 				
-				float progress = (float)(n+offset)/(float)currentFileSize;
+				float progress = (float)(received+offset)/(float)currentFileSize;
 				
 				progressBar.Value = progress;
 				
-				partialText.Text = (n+offset)+" / "+currentFileSize;
+				partialText.Text = (received+offset)+" / "+currentFileSize;
 				
 				currentTotalSize += read;
 				totalText.Text = currentTotalSize+" / "+totalSize;
