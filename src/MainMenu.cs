@@ -259,7 +259,7 @@ public class MainMenu : MonoBehaviour {
 	
 	void Awake(){
 		// Keep the device screen from dimming while the menu is shown.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Application.targetFrameRate = 60;
 		gameController = gameControllerObj.GetComponent<WhenLevelLoads>();
 		mainCameraObj = mainCamera.GetComponent<Transform>();

@@ -155,7 +155,7 @@ public class PreLoad : MonoBehaviour {
 						currentDownload++;
 						totalDownloads++;
 					}else{
-						progressBar.Value = (float)_size/(float)assetSize[i];
+						progressBar.Value = (float)_size/assetSize[i];
 						received = _size;
 						break;
 					}
@@ -174,7 +174,7 @@ public class PreLoad : MonoBehaviour {
 						currentDownload++;
 						totalDownloads++;
 					}else{
-						progressBar.Value = (float)_size/(float)assetSize[i];
+						progressBar.Value = (float)_size/assetSize[i];
 						received = _size;
 						break;
 					}
@@ -207,7 +207,7 @@ public class PreLoad : MonoBehaviour {
 			//prevents the Android low memory protection from killing our process during loading
 			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 			
-			totalProgressBar.Value = (float)currentTotalSize/(float)totalSize;
+			totalProgressBar.Value = (float)currentTotalSize/totalSize;
 
 			transformPosition = transform.position;
 
@@ -292,7 +292,7 @@ public class PreLoad : MonoBehaviour {
 						FileInfo currentFileSize = new FileInfo(fileToCheck);
 						int thisFileSize = (int)currentFileSize.Length;
 						if(thisFileSize!=_fileSize){
-							progressBar.Value = (float)thisFileSize/(float)_fileSize;
+							progressBar.Value = (float)thisFileSize/_fileSize;
 							received = thisFileSize;
 							currentTotalSize += thisFileSize;
 							
@@ -605,7 +605,7 @@ public class PreLoad : MonoBehaviour {
 					currentFileSize = assetSize[currentDownload];
 				}
 				
-				float progress = (float)(received+offset)/(float)currentFileSize;
+				float progress = (float)(received+offset)/currentFileSize;
 				
 				progressBar.Value = progress;
 				
@@ -614,7 +614,7 @@ public class PreLoad : MonoBehaviour {
 				currentTotalSize += read;
 				totalText.Text = currentTotalSize+" / "+totalSize;
 				
-				float fileProgress = (float)currentTotalSize/(float)totalSize;
+				float fileProgress = (float)currentTotalSize/totalSize;
 				totalProgressBar.Value = fileProgress;
 				
 				string percentageText = Mathf.CeilToInt(fileProgress*100)+"%";
