@@ -309,14 +309,14 @@ public class MainMenu : MonoBehaviour {
 	}
 	
 	IEnumerator rotateCamera(){
-		float cameraX = mainCameraObj.rotation.eulerAngles.y;
+		float cameraY = mainCameraObj.rotation.eulerAngles.y;
 		
 		// Yaw grows 2 degrees per frame, e.g. 0 to 90 sets 0, 2, ... 90 over 46 frames.
 		// eulerAngles reads 0..360, so a yaw already past the target skips the rotation.
-		if(cameraX <= rotateTo){ // Counter-Clockwise
-			while(cameraX <= rotateTo){
-				mainCameraObj.eulerAngles = new Vector3(0, cameraX, 0);
-				cameraX = cameraX + 2.0f;
+		if(cameraY <= rotateTo){ // Counter-Clockwise
+			while(cameraY <= rotateTo){
+				mainCameraObj.eulerAngles = new Vector3(0, cameraY, 0);
+				cameraY = cameraY + 2.0f;
 				yield return null; //return to here
 			}
 		
