@@ -289,8 +289,8 @@ public class PreLoad : MonoBehaviour {
 						
 						totalSize += _fileSize;
 					}else if(File.Exists(fileToCheck)){
-						FileInfo currentFileSize = new FileInfo(fileToCheck);
-						int thisFileSize = (int)currentFileSize.Length;
+						FileInfo fi = new FileInfo(fileToCheck);
+						int thisFileSize = (int)fi.Length;
 						if(thisFileSize!=_fileSize){
 							progressBar.Value = (float)thisFileSize/_fileSize;
 							received = thisFileSize;
