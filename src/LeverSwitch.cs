@@ -36,13 +36,13 @@ public class LeverSwitch : MonoBehaviour
 		// Poses the opposite state's clip at full weight, then disables it. The CrossFade below
 		// then animates from that pose into the real starting state. Start needs the Animation
 		// source and both clips assigned.
-		string openState = _triggered ? _animation.off.name : _animation.on.name;
+		string oppositeState = _triggered ? _animation.off.name : _animation.on.name;
 
-		_animation.source[openState].weight = 1.0f;
-		_animation.source[openState].enabled = true;
+		_animation.source[oppositeState].weight = 1.0f;
+		_animation.source[oppositeState].enabled = true;
 		_animation.source.Sample();
-		_animation.source[openState].enabled = false;
-		_animation.source[openState].weight = 0.0f;
+		_animation.source[oppositeState].enabled = false;
+		_animation.source[oppositeState].weight = 0.0f;
 		// Also broadcasts the starting state so linked objects match it.
 		if (_triggered) {
 			OnActivate();
