@@ -86,8 +86,7 @@ public class FieldForce : MonoBehaviour {
 		Transform newEnemy = PoolManager.Pools["Enemies"].Spawn (enemyPrefab, newPosition.position, GameManager.playerTransform.rotation);
 		// The battle starts after the new enemy's Start, which sets it up and disables it.
 		yield return null;
-		EnemyAI newEnemyScript = newEnemy.GetComponent<EnemyAI>();
-		newEnemyScript.startBattle ();
+		newEnemy.GetComponent<EnemyAI>().startBattle ();
 	}
 
 	void OnTriggerEnter (Collider coli) {
