@@ -23,8 +23,7 @@ public class RotatingAxeCollisions : MonoBehaviour {
 	
 	void OnTriggerEnter (Collider coli) {		
 		if(coli.gameObject.layer==14 || coli.gameObject.layer==22){
-			Vector3 closestPoint = coli.ClosestPointOnBounds(thisTransform.position);
-			makeExplosion(closestPoint);
+			makeExplosion(coli.ClosestPointOnBounds(thisTransform.position));
 		}
 	}
 	
