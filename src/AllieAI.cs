@@ -11,12 +11,6 @@ public class AllieAI : MonoBehaviour
 	public enum availableStates { alive, death };
 	public enum availableActions { idle, attack, follow };
 
-	// Enemy states compare against EnemyAI's own enum.
-	protected static class EnemyState
-	{
-		public const EnemyAI.EnemyState death = EnemyAI.EnemyState.death;
-	}
-
 	[HideInInspector] public availableStates state;
 	[HideInInspector] public availableActions action;
 

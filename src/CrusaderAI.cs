@@ -94,7 +94,7 @@ public class CrusaderAI : AllieAI
 	void processAttack()
 	{
 		// With no target or a dead enemy it searches again and skips this frame's movement.
-		if(target == null || enemyInfo.state == EnemyState.death)
+		if(target == null || enemyInfo.state == EnemyAI.EnemyState.death)
 		{
 		    checkEnemyInRangeNow();
 		    return;
