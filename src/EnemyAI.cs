@@ -602,13 +602,13 @@ public class EnemyAI : MonoBehaviour
 		//player weapon
 		if((otherLayer == 21 && playerScript.imAttacking(21) == 21) || (otherLayer == 24 && playerScript.imAttacking(24) == 24)) {
 			
-			float elapsedTime = getTime();
+			float currentTime = getTime();
 			
 			// Hits from the weapon within canReceiveDamageAfter seconds of the last accepted one
 			// are ignored. For example, with the default 0.5, a hit landing at 10.0 blocks further
 			// weapon damage until after 10.5, so one swing overlapping the trigger over several
 			// frames counts only once.
-			if(elapsedTime > lastDamageTime) {
+			if(currentTime > lastDamageTime) {
 				
 				OnHitReceived(coli, playerScript.getWeaponDamage(), otherLayer);
 				
