@@ -150,9 +150,9 @@ public class WerewolfAI : EnemyAI {
 			animation.CrossFade("Standby");
 			
 			// Our own height replaces the target's, so LookAt only turns around the vertical axis.
-			Vector3 myPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z); 
+			Vector3 targetPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z); 
 			
-			thisTransform.LookAt(myPosition);
+			thisTransform.LookAt(targetPosition);
 			
 			restoreFullHealth();
 			
@@ -160,21 +160,21 @@ public class WerewolfAI : EnemyAI {
 			
 			float distance = calculateDistance();
 			
-			Vector3 myPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z);
+			Vector3 targetPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z);
 			
-			thisTransform.LookAt(myPosition);
+			thisTransform.LookAt(targetPosition);
 			
 			if(distance <= closestDistance) {
 				
 				AIAgent.Stop();
 				
-				float myPlace = getTime();
+				float currentTime = getTime();
 				
 				// No new attack during Roar or recover. The next attack is allowed attackRate
 				// seconds later.
-				if(myPlace > elapsedTime && !animation.IsPlaying("Roar") && !animation.IsPlaying("recover")) {
+				if(currentTime > elapsedTime && !animation.IsPlaying("Roar") && !animation.IsPlaying("recover")) {
 					attack();
-					elapsedTime = (myPlace + attackRate);
+					elapsedTime = (currentTime + attackRate);
 				} else {
 					changeToState(EnemyState.idleFight);
 					animation.CrossFade("Standby");

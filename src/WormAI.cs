@@ -43,9 +43,9 @@ public class WormAI : EnemyAI {
 			
 			animation.CrossFade("idle");
 			
-			Vector3 myPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z); 
+			Vector3 targetPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z); 
 			
-			thisTransform.rotation = Quaternion.LookRotation(thisTransform.position - myPosition);
+			thisTransform.rotation = Quaternion.LookRotation(thisTransform.position - targetPosition);
 
 			restoreFullHealth();
 			
@@ -53,20 +53,20 @@ public class WormAI : EnemyAI {
 			
 			float distance = calculateDistance();
 			
-			Vector3 myPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z);
+			Vector3 targetPosition = new Vector3(target.position.x, thisTransform.position.y, target.position.z);
 			
-			thisTransform.rotation = Quaternion.LookRotation(thisTransform.position - myPosition);
+			thisTransform.rotation = Quaternion.LookRotation(thisTransform.position - targetPosition);
 			
 			if(distance <= closestDistance) {
 				
 				AIAgent.Stop();
 				
-				float myPlace = getTime();
+				float currentTime = getTime();
 				
 				// Attacks at most once per attackRate seconds and idles in fight state in between.
-				if(myPlace > elapsedTime) {
+				if(currentTime > elapsedTime) {
 					attack();
-					elapsedTime = (myPlace + attackRate);
+					elapsedTime = (currentTime + attackRate);
 				} else {
 					changeToState(EnemyState.idleFight);
 					animation.CrossFade("idle");
