@@ -38,10 +38,10 @@ public class BarbarianAI : EnemyAI
 	void attack()
 	{
 		changeToState(EnemyState.attacking);
-		// Int Random.Range excludes the max, so rest is 1 to 5, naming clips attack01 to attack05,
+		// Int Random.Range excludes the max, so attackNumber is 1 to 5, naming clips attack01 to attack05,
 		// the ones imAttacking checks.
-		int rest = Random.Range(1,6);
-		animation.CrossFade("attack0"+rest);
+		int attackNumber = Random.Range(1,6);
+		animation.CrossFade("attack0"+attackNumber);
 	}
 	
 	IEnumerator anotherSlash()

@@ -38,10 +38,10 @@ public class BersekerAI : EnemyAI
 	void attack()
 	{
 		changeToState(EnemyState.attacking);
-		// The max is exclusive, so rest is 1 to 5, naming clips attack1 to attack5, the ones
+		// The max is exclusive, so attackNumber is 1 to 5, naming clips attack1 to attack5, the ones
 		// imAttacking checks.
-		int rest = Random.Range(1,6);
-		animation.CrossFade("attack"+rest);
+		int attackNumber = Random.Range(1,6);
+		animation.CrossFade("attack"+attackNumber);
 	}
 	
 	IEnumerator anotherSlash()

@@ -11,13 +11,13 @@ public class DarkKnightAI : EnemyAI
 	{
 		changeToState(EnemyState.attacking);
 		// Gives 1 or 2, since the max is exclusive.
-		int rest = Random.Range(1,3); //two attacks for this enemy 
-		if(!animation.IsPlaying("attack"+rest))
+		int attackNumber = Random.Range(1,3); //two attacks for this enemy 
+		if(!animation.IsPlaying("attack"+attackNumber))
 		{
 		    // Facing is captured at swing start; Update turns to lookAttack during the swing, so
 		    // the blow lands where the player stood.
 		    lookAttack = new Vector3(target.position.x, thisTransform.position.y,target.position.z);
-			animation.CrossFade("attack"+rest);
+			animation.CrossFade("attack"+attackNumber);
 		}
 		playRandomSFXSwing();
 	}

@@ -31,9 +31,9 @@ public class DarkMageAI : EnemyAI
 			prepareSpecialAttack();
 		}else{
 			// Picks attack-1 to attack-4, the max being exclusive.
-			int rest = Random.Range(1,5);
-			if(!animation.IsPlaying("attack-"+rest))
-				animation.CrossFade("attack-"+rest);
+			int attackNumber = Random.Range(1,5);
+			if(!animation.IsPlaying("attack-"+attackNumber))
+				animation.CrossFade("attack-"+attackNumber);
 			
 			playRandomSFXSwing();
 		}
