@@ -79,7 +79,7 @@ public class DarkMageAI : EnemyAI
 			objectSpawned.damageToPlayer = specialAttackDamage;
 		}
 		
-		Rigidbody fireballRB = objectSpell.GetComponent<Rigidbody>() as Rigidbody;			
+		Rigidbody fireballRB = objectSpell.GetComponent<Rigidbody>();			
 		fireballRB.velocity = objectSpell.TransformDirection (Vector3.forward * specialAttackSpeed);
 		
 		// Cleared only after the spawn, so Update keeps the mage still through the cast.
