@@ -84,8 +84,8 @@ public class phase1Wizard : MonoBehaviour {
 	//follow the player until close enough
 	void Update () {
 		//look at each other
-		Vector3 aux=new Vector3(playerTransform.position.x,thisTransform.position.y,playerTransform.position.z);
-		thisTransform.LookAt(aux);
+		Vector3 playerPosition=new Vector3(playerTransform.position.x,thisTransform.position.y,playerTransform.position.z);
+		thisTransform.LookAt(playerPosition);
 		if(initialBattleStart){
 			if(calculateDistance()>closestDistance){
 				// No chasing while blocking or striking, so those animations are not cut off.
